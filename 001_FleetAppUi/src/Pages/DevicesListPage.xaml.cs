@@ -1,0 +1,102 @@
+using System;
+using System.Linq;
+using FleetApp.Core.ViewModels;
+using FleetApp.Languages;
+using FleetApp.Sdk.Dto.Objects;
+using FleetApp.Sdk.Services.Infrastructure;
+using FleetApp.Services.Components;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Device = FleetApp.Sdk.Dto.Objects.DeviceObject;
+
+namespace FleetApp.Ui.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DevicesListPage : ContentPageExtended<DevicesViewModel>
+    {
+        public event EventHandler<Device> DeviceChanged;
+
+
+        public DevicesListPage()
+        {
+            InitializeComponent();
+
+            BindingContext = ViewModel;
+        }
+
+
+        public void SetDevice(string deviceAlias)
+        {
+            var device = ViewModel.Devices.FirstOrDefault(x => x.Alias == deviceAlias);
+
+            // An alias with no match gives null, which stands for all units; an unchanged choice
+            // raises nothing.
+            if (ViewModel.SelectedDevice == device)
+                return;
+
+            ViewModel.SetDevice(device);
+
+            OnDeviceChanged();
+
+            ViewModel.SetDevice(null);
+        }
+
+
+        public void SetDevicesButtonVisibility(bool value)
+        {
+            ViewModel.ButtonUnitsIsVisible = value;
+        }
+
+
+        private void OnDeviceChanged()
+        {
+            DeviceChanged?.Invoke(this, ViewModel.SelectedDevice);
+        }
+
+
+        private void ListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            // Clearing the selection raises this handler again with null; returning here keeps
+            // that from reporting a second change.
+            if (e.SelectedItem == null)
+                return;
+
+            // ItemSelected fires only when the selection changes, so it is cleared after reporting
+            // to let the same row be tapped again.
+            OnDeviceChanged();
+
+            ViewModel.SetDevice(null);
+        }
+
+
+        private void ButtonAllUnits_OnTapped(object sender, EventArgs e)
+        {
+            // Cleared before raising, so listeners receive null for all units.
+            ViewModel.SetDevice(null);
+
+            OnDeviceChanged();
+        }
+
+
+        public void TriggerDevicesChanged(object sender, EventArgs e)
+        {
+            ViewModel.TriggerUseAliasOrTrackerId();
+        }
+
+
+        #region Base
+        protected override async void OnAppearing()
+        {
+            await TryTask(async () => { await ViewModel.LoadDevices(); }, AppResources.LoadingErrorLoadDevices);
+            base.OnAppearing();
+        }
+
+
+        protected override void OnDisappearing()
+        {
+            PageBeingDestroyed();
+            base.OnDisappearing();
+        }
+        #endregion
+    }
+}

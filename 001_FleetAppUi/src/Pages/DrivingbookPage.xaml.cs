@@ -1,0 +1,193 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using FleetApp.Core.Helpers;
+using FleetApp.Core.Models;
+using FleetApp.Core.ViewModels;
+using FleetApp.Languages;
+using FleetApp.Sdk.Dto.Objects;
+using FleetApp.Sdk.Enums;
+using FleetApp.Ui.Helpers;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace FleetApp.Ui.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DrivingBookPage : ContentPageExtended<DrivingBookViewModel>
+    {
+        private readonly DevicesListPage _devicesListPage;
+
+        public DrivingBookPage()
+        {
+            InitializeComponent();
+            BindingContext = ViewModel;
+            // MultiUser is set before any handler runs; every edit path checks it first.
+            ViewModel.MultiUser = ViewModel.CheckPermission(Rights.TripsMultipleUserView);
+            if (App.MenuMaster != null)
+            {
+                App.MenuMaster.ToolbarItemsVisible = true;
+            }
+            NavigationPage.SetHasNavigationBar(this, true);
+        }
+
+        public DrivingBookPage(DevicesListPage devicesListPage)
+            : this()
+        {
+            _devicesListPage = devicesListPage;
+            // Subscribed here and removed in OnDisappearing; the parameterless constructor leaves
+            // _devicesListPage null.
+            _devicesListPage.DeviceChanged += ReloadTrips;
+            if (!string.IsNullOrEmpty(ViewModel.GetDefaultDevice()))
+            {
+                _devicesListPage.SetDevice(ViewModel.GetDefaultDevice());
+            }
+            _devicesListPage.SetDevicesButtonVisibility(false);
+        }
+
+        private async void ReloadTrips(object sender, DeviceObject e)
+        {
+            // Multi-user viewers cannot edit or reload trips, so device changes are ignored.
+            if (ViewModel.MultiUser) { return; }
+
+            ViewModel.SelectedDevice = e;
+            using (DialogService.Loading(AppResources.LoadingTrips))
+            {
+                await TryTask(async () => { await ViewModel.LoadTrips(); });
+            }
+        }
+        
+        private async void DateFrom_Tapped(object sender, EventArgs e)
+        {
+            await DialogBuilder(selectedDate =>
+            {
+                ViewModel.DateTimeFrom = selectedDate;
+            }, ViewModel.DateTimeFrom, useStartDate: true);
+        }
+
+        private async void DateFrom_DoubleTapped(object sender, EventArgs e)
+        {
+            await DialogBuilder(selectedDate =>
+            {
+                ViewModel.DateTimeFrom = selectedDate;
+            }, ViewModel.DateTimeFrom, displayTimePrompt: true, useStartDate: true);
+        }
+
+        private async void DateTo_Tapped(object sender, EventArgs e)
+        {
+            await DialogBuilder(selectedDate =>
+            {
+                ViewModel.DateTimeTo = selectedDate;
+            }, ViewModel.DateTimeTo);
+        }
+
+        private async void DateTo_DoubleTapped(object sender, EventArgs e)
+        {
+            await DialogBuilder(selectedDate =>
+            {
+                ViewModel.DateTimeTo = selectedDate;
+            }, ViewModel.DateTimeTo, displayTimePrompt: true);
+        }
+
+        private async Task DialogBuilder(Action<DateTime> setDate, DateTime dateTime, bool displayTimePrompt = false, bool useStartDate = false)
+        {
+            if (ViewModel.MultiUser) { return; }
+
+            // After a date is set, trips reload behind a loading dialog.
+            await DialogHelper.DateTimeDialogBuilder(setDate, async (setDateAction, dateTimeSource, dateText, timeText) => await DialogDateTime(setDateAction, dateTimeSource, dateText, timeText), dateTime, async () =>
+            {
+                using (DialogService.Loading(AppResources.LoadingTrips))
+                {
+                    await TryTask(async () => { await ViewModel.LoadTrips(); });
+                }
+            }, displayTimePrompt, useStartDate, ViewModel.SelectedDevice != null && ViewModel.SelectedDevice.ModuleId != 0);
+        }
+
+        private void TripsListView_OnItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            if (ViewModel.MultiUser) { return; }
+
+            var driverslog = e.SelectedItem as DrivingBookItem;
+            if (driverslog == null) { return; }
+
+            var listview = (ListView) sender;
+            // Clearing the selection lets the same trip be tapped again and open its details a
+            // second time.
+            listview.SelectedItem = null;
+
+            var page = new DrivingBookDetailedPage(async driversLog =>
+            {
+                await TryTask(async () => { await ViewModel.UpdateDrivingBookItem(driversLog); });
+
+                // The list item is updated from the edited copy after the update call, so its type
+                // and note change on screen.
+                driverslog.TripTypeFrom = driversLog.TripTypeFrom;
+                driverslog.TripNote = driversLog.TripNote;
+            }, driverslog, ViewModel.CheckPermission(Rights.TripChangeType) ? new[] {TripType.X.ToString()} : null);
+            Navigation.PushAsync(page);
+        }
+
+        private void TripType_OnTapped(object sender, EventArgs e)
+        {
+            if (ViewModel.MultiUser) { return; }
+
+            var label = sender as Label;
+            var driverslogItem = label?.BindingContext as DrivingBookItem;
+            DialogService.ActionSheet(DialogHelper.CreateConfigFromEnum<TripType>(async option =>
+            {
+                using (DialogService.Loading(AppResources.LoadingUpdateTrip))
+                {
+                    // The loading dialog is already showing when a tap did not come from a bound
+                    // trip label, so the check sits inside it.
+                    if (driverslogItem == null) return;
+
+                    foreach (var driversLog in ViewModel.DriversLogCollection)
+                    {
+                        if (driversLog.RecId != driverslogItem.RecId) continue;
+
+                        // The option is turned back into a TripType by its name, so the sheet's
+                        // options must carry enum member names.
+                        var tripType = (TripType)Enum.Parse(typeof(TripType), option.ToString());
+                        // Picking the trip's current type returns without a server update.
+                        if (Equals(driversLog.TripTypeFrom, tripType)) continue;
+
+                        driversLog.TripTypeFrom = tripType;
+                        using (DialogService.Loading(AppResources.LoadingUpdateTrip))
+                        {
+                            await TryTask(async () => { await ViewModel.UpdateDrivingBookItem(driversLog); });
+                        }
+                        // RecId is treated as unique: only the first matching trip is updated.
+                        return;
+                    }
+                }
+            }, ViewModel.CheckPermission(Rights.TripChangeType) ? new[] { TripType.X.ToString() } : null));
+        }
+
+        protected override void OnDisappearing()
+        {
+            // Only non-multi-user pages unsubscribe and tear down here; this also dereferences
+            // _devicesListPage and App.MenuMaster without a null check.
+            if (ViewModel.IsNotMultiUser)
+            {
+                App.MenuMaster.ToolbarItemsVisible = false;
+                _devicesListPage.DeviceChanged -= ReloadTrips;
+                PageBeingDestroyed();
+            }
+
+            base.OnDisappearing();
+        }
+
+        private void ListViewHeader_Tapped(object sender, EventArgs e)
+        {
+            DialogService.ActionSheet(DialogHelper.CreateConfig(AppResources.SelectDate, ViewModel.LogObjectsGrouped.Select(x => x.Key), key =>
+            {
+                // Single throws if no group or more than one group has the tapped key, so group
+                // keys must be unique and the list must still hold the grouping the sheet was
+                // built from.
+                var item = ListView.ItemsSource.OfType<DrivingBookGroup<string,DrivingBookItem>>().Single(x => x.Key == key);
+                // Scrolls to the group's first trip, so an empty group would throw here.
+                ListView.ScrollTo(item.First(), item, ScrollToPosition.Center, false);
+            }));
+        }
+    }
+}

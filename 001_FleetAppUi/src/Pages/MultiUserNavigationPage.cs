@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using FleetApp.Core.Interfaces.Services;
+using FleetApp.Core.ViewModels;
+using Xamarin.Forms;
+using FleetApp.Languages;
+using FleetApp.Sdk.Dto.Objects;
+
+namespace FleetApp.Ui.Pages
+{
+    /// <summary>
+    /// Tabbed driver-session screen; tab order follows the insertion order of _pages, and the
+    /// trip-log tab reads its time range and vehicle from the info tab.
+    /// </summary>
+    public class MultiUserNavigationPage : TabbedPage
+    {
+        readonly IAuthenticationService _authService;
+        readonly Dictionary<string, Page> _pages = new Dictionary<string, Page>();
+
+        public MultiUserNavigationPage(IAuthenticationService authService)
+        {
+            _authService = authService;
+            var logOutToolbarItem = new ToolbarItem(AppResources.LogoutText, null, logOutToolbarItem_Clicked);
+            ToolbarItems.Add(logOutToolbarItem);
+
+            _pages.Add("MultiUserInfoPage", new MultiUserInfoPage());
+            _pages.Add("MultiUserEndPage", new MultiUserEndPage());
+            _pages.Add("DrivingBookPage", new DrivingBookPage());
+
+            foreach (var item in _pages)
+            {
+                Children.Add(item.Value);
+            }
+
+            CurrentPageChanged += MultiUserNavigationPage_CurrentPageChanged;
+        }
+
+        /// <summary>
+        /// Runs on every tab switch but only acts when the trip-log tab becomes current; async
+        /// void, so an exception from LoadTrips is not observed by any caller.
+        /// </summary>
+        async void MultiUserNavigationPage_CurrentPageChanged(object sender, EventArgs e)
+        {
+            var drivingBookPage = CurrentPage as DrivingBookPage;
+            var viewModel = drivingBookPage?.ViewModel;
+            if (viewModel == null)
+            {
+                return;
+            }
+
+            var fromPage = _pages["MultiUserInfoPage"] as MultiUserInfoPage;
+
+            var creationViewModel = fromPage?.ViewModel;
+            if (creationViewModel == null)
+            {
+                return;
+            }
+
+            viewModel.DateTimeFrom = creationViewModel.StartDate;
+            // The range is recomputed on each visit, so returning to the tab reloads trips up to
+            // the current moment.
+            viewModel.DateTimeTo = DateTime.Now;
+            viewModel.SelectedDevice = new DeviceObject
+            {
+                ModuleId = creationViewModel.MultiUserDevice.ModuleId ?? 0
+            };
+
+            await viewModel.LoadTrips();
+        }
+
+        protected override void OnDisappearing()
+        {
+            foreach (var item in _pages)
+            {
+                // The "as" cast yields null for pages of another type, which are then skipped.
+                var page = item.Value as ContentPageExtended<BaseViewModel>;
+                page?.PageBeingDestroyed();
+            }
+
+            base.OnDisappearing();
+        }
+
+        private async void logOutToolbarItem_Clicked()
+        {
+            await _authService.Deauthenticate();
+
+            Application.Current.MainPage = new Login();
+        }
+    }
+}

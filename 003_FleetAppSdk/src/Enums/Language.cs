@@ -1,0 +1,11 @@
+namespace FleetApp.Sdk.Enums
+{
+    /// <summary>
+    /// Members are numbered by position, so new languages belong at the end.
+    /// </summary>
+    public enum Language
+    {
+        En,
+        Da
+    }
+}
