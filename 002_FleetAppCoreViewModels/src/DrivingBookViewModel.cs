@@ -40,7 +40,7 @@ namespace FleetApp.Core.ViewModels
 
         public string DateFromFormatted
         {
-            get { return DateTimeFrom.ToString(_settingsService.Settings.Dateformat == DateFormat.Months ? TimeHelper.DateFormatMonthsName : TimeHelper.DateFormatMonthNumbers); }
+            get { return DateTimeFrom.ToString(_settingsService.Settings.Dateformat == DateFormat.MonthAsLetters ? TimeHelper.DateFormatMonthsName : TimeHelper.DateFormatMonthNumbers); }
         }
 
         public string GetDefaultDevice()
@@ -66,7 +66,7 @@ namespace FleetApp.Core.ViewModels
 
         public string DateToFormatted
         {
-            get { return DateTimeTo.ToString(_settingsService.Settings.Dateformat == DateFormat.Months ? TimeHelper.DateFormatMonthsName : TimeHelper.DateFormatMonthNumbers); }
+            get { return DateTimeTo.ToString(_settingsService.Settings.Dateformat == DateFormat.MonthAsLetters ? TimeHelper.DateFormatMonthsName : TimeHelper.DateFormatMonthNumbers); }
         }
 
 

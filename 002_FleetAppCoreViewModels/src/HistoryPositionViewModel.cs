@@ -57,7 +57,7 @@ namespace FleetApp.Core.ViewModels
 
         public string DateFromFormatted
         {
-            get { return DateTimeFrom.ToString(SettingsService.Settings.Dateformat == Sdk.Enums.DateFormat.Months ? TimeHelper.DateFormatMonthsName : TimeHelper.DateFormatMonthNumbers); }
+            get { return DateTimeFrom.ToString(SettingsService.Settings.Dateformat == Sdk.Enums.DateFormat.MonthAsLetters ? TimeHelper.DateFormatMonthsName : TimeHelper.DateFormatMonthNumbers); }
         }
 
         public DateTime DateTimeFrom
@@ -73,7 +73,7 @@ namespace FleetApp.Core.ViewModels
 
         public string DateToFormatted
         {
-            get { return DateTimeTo.ToString(SettingsService.Settings.Dateformat == Sdk.Enums.DateFormat.Months ? TimeHelper.DateFormatMonthsName : TimeHelper.DateFormatMonthNumbers); }
+            get { return DateTimeTo.ToString(SettingsService.Settings.Dateformat == Sdk.Enums.DateFormat.MonthAsLetters ? TimeHelper.DateFormatMonthsName : TimeHelper.DateFormatMonthNumbers); }
         }
 
         public DateTime DateTimeTo

@@ -74,6 +74,8 @@ namespace FleetApp.Core.ViewModels
             // Without a module id, no end request is sent.
             if (!MultiUserDevice.ModuleId.HasValue)
                 return;
+            // The trip ends now, not when this page was built.
+            StopDate = DateTime.Now;
             MultiUserDevice = await TryTask(async () => await MultiUserService.EndTrip(MultiUserDevice.ModuleId.Value, StartDate.ToEpochSeconds(), StopDate.ToEpochSeconds(),
                 Note, string.IsNullOrEmpty(Liter + Price) ? null : (int?)RefueledGasDate.ToEpochSeconds(), int.TryParse(Liter, out var tmp) ? tmp : 0, Price));
         }

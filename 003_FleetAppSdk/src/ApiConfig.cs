@@ -8,6 +8,6 @@ namespace FleetApp.Sdk
         /// <summary>
         /// Every API class passes this to its base constructor, so changing it moves all requests.
         /// </summary>
-        public static string Root => FleetApiNew;
+        public static string Root => System.Environment.GetEnvironmentVariable("FLEET_API_ROOT") ?? FleetApiNew;
     }
 }

@@ -1,5 +1,4 @@
 using FleetApp.Core.Models;
-using FleetApp.Ui.ViewModels;
 using System;
 using Xamarin.Forms;
 

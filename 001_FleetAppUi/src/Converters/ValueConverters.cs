@@ -6,7 +6,6 @@ using FleetApp.Core.Helpers;
 using FleetApp.Languages;
 using FleetApp.Sdk.Enums;
 using FleetApp.Ui.Helpers;
-using FleetApp.Ui.ViewModels;
 using Xamarin.Forms;
 
 namespace FleetApp.Ui.Converters

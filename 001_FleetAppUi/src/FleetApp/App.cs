@@ -8,6 +8,7 @@ using Acr.UserDialogs;
 using Connectivity.Plugin;
 using Xamarin.Forms;
 using FleetApp.Core.Helpers;
+using Autofac.Core;
 
 namespace FleetApp
 {

@@ -10,7 +10,6 @@ using FleetApp.Core.Helpers;
 using FleetApp.Core.Interfaces;
 using FleetApp.Languages;
 using FleetApp.Sdk.Enums;
-using FleetApp.Ui.ViewModels;
 using Xamarin.Forms;
 
 namespace FleetApp.Ui.Helpers

@@ -3,8 +3,6 @@ using System.Linq;
 using FleetApp.Core.ViewModels;
 using FleetApp.Languages;
 using FleetApp.Sdk.Dto.Objects;
-using FleetApp.Sdk.Services.Infrastructure;
-using FleetApp.Services.Components;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Device = FleetApp.Sdk.Dto.Objects.DeviceObject;

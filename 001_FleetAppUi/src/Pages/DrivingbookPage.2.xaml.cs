@@ -1,7 +1,5 @@
 using FleetApp.Core.ViewModels;
 using FleetApp.Extensions;
-using FleetApp.Sdk.Services;
-using FleetApp.Ui.Binding;
 using FleetApp.Ui.Converters;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -10,6 +8,34 @@ namespace FleetApp.Ui.Pages
 {
     public partial class DrivingBookPage : ContentPageExtended<DrivingBookViewModel>
     {
+        private ListView ListView;
+
+        /// <summary>
+        /// Makes the day header cell for the list's group header template.
+        /// </summary>
+        private class GroupHeaderTemplateLoader
+        {
+            public DrivingBookPage root;
+
+            public object LoadDataTemplate()
+            {
+                return root.CreateGroupHeaderCell();
+            }
+        }
+
+        /// <summary>
+        /// Makes the trip row cell for the list's item template.
+        /// </summary>
+        private class ItemTemplateLoader
+        {
+            public DrivingBookPage root;
+
+            public object LoadDataTemplate()
+            {
+                return root.CreateItemCell();
+            }
+        }
+
         /// <summary>
         /// Builds the page in code; ListView must be assigned after its templates and handlers are
         /// attached.

@@ -1,4 +1,3 @@
-using FleetApp.Ui.Base;
 using FleetApp.Core.ViewModels;
 using Xamarin.Forms;
 
@@ -6,16 +5,13 @@ namespace FleetApp.Ui.Pages
 {
 	public partial class DrivingBookPage : ContentPageExtended<DrivingBookViewModel>
 	{
-		public DrivingBookPage ()
+		/// <summary>
+		/// The row cell of the trip list; ItemTemplateLoader hands it to the list's template.
+		/// </summary>
+		private ViewCell CreateItemCell()
 		{
-			InitializeComponent ();
-
-			Title = Translator.Language.DrivingbookTitle;
-
-			// This factory runs once per realised cell, so each row gets its own
-			// TapGestureRecognizer. The tapped label's BindingContext is that row's trip item.
-			ListView.ItemTemplate = new DataTemplate(() =>
-				{
+					// This factory runs once per realised cell, so each row gets its own
+					// TapGestureRecognizer. The tapped label's BindingContext is that row's trip item.
 					var tripTypeTap = new TapGestureRecognizer();
 					tripTypeTap.Tapped += TripType_OnTapped;
 
@@ -191,8 +187,7 @@ namespace FleetApp.Ui.Pages
 							}
 						}, VisualElement.BackgroundColorProperty, ".", (IValueConverter)GetResource("AlternatingRowsConverter"), ListView)
 					};
-				});
-		}
+				}
 
 		/// <summary>
 		/// Returns the same element so bindings can be nested inline in the template. Wrapping it

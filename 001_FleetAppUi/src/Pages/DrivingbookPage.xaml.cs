@@ -20,10 +20,12 @@ namespace FleetApp.Ui.Pages
 
         public DrivingBookPage()
         {
+            // The fallback title until the page title binding has a context.
+            Title = AppResources.DrivingbookTitle;
             InitializeComponent();
             BindingContext = ViewModel;
             // MultiUser is set before any handler runs; every edit path checks it first.
-            ViewModel.MultiUser = ViewModel.CheckPermission(Rights.TripsMultipleUserView);
+            ViewModel.MultiUser = ViewModel.CheckPermission(Rights.MultiUser);
             if (App.MenuMaster != null)
             {
                 App.MenuMaster.ToolbarItemsVisible = true;
@@ -123,7 +125,7 @@ namespace FleetApp.Ui.Pages
                 // and note change on screen.
                 driverslog.TripTypeFrom = driversLog.TripTypeFrom;
                 driverslog.TripNote = driversLog.TripNote;
-            }, driverslog, ViewModel.CheckPermission(Rights.TripChangeType) ? new[] {TripType.X.ToString()} : null);
+            }, driverslog, ViewModel.CheckPermission(Rights.DriverslogOtherDisabled) ? new[] {TripType.Other.ToString()} : null);
             Navigation.PushAsync(page);
         }
 
@@ -160,7 +162,7 @@ namespace FleetApp.Ui.Pages
                         return;
                     }
                 }
-            }, ViewModel.CheckPermission(Rights.TripChangeType) ? new[] { TripType.X.ToString() } : null));
+            }, ViewModel.CheckPermission(Rights.DriverslogOtherDisabled) ? new[] { TripType.Other.ToString() } : null));
         }
 
         protected override void OnDisappearing()

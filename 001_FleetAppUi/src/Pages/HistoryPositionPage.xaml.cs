@@ -11,9 +11,7 @@ using FleetApp.Core.Helpers;
 using FleetApp.Core.ViewModels;
 using FleetApp.Sdk.Dto.Objects;
 using FleetApp.Languages;
-using FleetApp.Ui.Extensions;
 using FleetApp.Ui.Helpers;
-using FleetApp.Ui.Models;
 
 namespace FleetApp.Ui.Pages
 {

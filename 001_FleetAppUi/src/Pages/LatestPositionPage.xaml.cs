@@ -9,12 +9,10 @@ using FleetApp.Core.Models;
 using FleetApp.Core.ViewModels;
 using FleetApp.Languages;
 using FleetApp.Sdk.Dto.Objects;
-using FleetApp.Sdk.Services.App;
 using FleetApp.Ui.Controls;
 using FleetApp.Ui.Helpers;
 using FleetApp.Ui.Converters;
 using TK.CustomMap;
-using TK.CustomMap.Api.Google;
 
 namespace FleetApp.Ui.Pages
 {

@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FleetApp.Core.Initialization;
 using Connectivity.Plugin;
-using PCLRack;
 using FleetApp.Core.Services;
 
 namespace FleetApp.Ui.Pages
@@ -69,7 +68,7 @@ namespace FleetApp.Ui.Pages
                 if (
                     await
                         TryTask(() => ViewModel.Authenticate(), AppResources.TaskErrorAuthenticate,
-                            errorTitle: AppResources.TaskErrorAuthenticateHeader))
+                            title: AppResources.TaskErrorAuthenticateHeader))
                 {
                     // Only a successful authentication replaces the main page; on failure TryTask
                     // shows the error and the user stays on this page.

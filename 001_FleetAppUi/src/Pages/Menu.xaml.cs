@@ -28,12 +28,12 @@ namespace FleetApp.Ui.Pages
         {
             await TryNavigateAsync(sender, async () =>
             {
-                if (ViewModel.HasPermission(Sdk.Enums.Rights.LookupPosition))
+                if (ViewModel.HasPermission(Sdk.Enums.Rights.History))
                 {
                     // Starts true so users without LogRequest skip the prompt; logged access needs
                     // consent, and declining stays on the menu.
                     var confirmSharePosition = true;
-                    if (ViewModel.HasPermission(Sdk.Enums.Rights.LogRequest))
+                    if (ViewModel.HasPermission(Sdk.Enums.Rights.ConfirmHistoryDriverslog))
                     {
                         confirmSharePosition = await DialogService.ConfirmAsync(Languages.AppResources.LoggingEnabledPrompt, Languages.AppResources.Confirm);
                     }
@@ -88,11 +88,11 @@ namespace FleetApp.Ui.Pages
         {
             await TryNavigateAsync(sender, async () =>
             {
-                if (ViewModel.HasPermission(Sdk.Enums.Rights.LookupDriverslog))
+                if (ViewModel.HasPermission(Sdk.Enums.Rights.Driverslog))
                 {
                     // Same consent rule as history.
                     var confirmLogRequest = true;
-                    if (ViewModel.HasPermission(Sdk.Enums.Rights.LogRequest))
+                    if (ViewModel.HasPermission(Sdk.Enums.Rights.ConfirmHistoryDriverslog))
                     {
                         confirmLogRequest = await DialogService.ConfirmAsync(Languages.AppResources.LoggingEnabledPrompt, Languages.AppResources.Confirm);
                     }

@@ -3,9 +3,6 @@ using FleetApp.Core.Interfaces.Services;
 using FleetApp.Languages;
 using FleetApp.Sdk.Dto.Objects;
 using FleetApp.Sdk.Enums;
-using FleetApp.Ui.Pages.Old;
-using FleetApp.Ui.Resources;
-using FleetApp.Ui.Views;
 using Xamarin.Forms;
 using Label = Xamarin.Forms.Label;
 
@@ -77,18 +74,18 @@ namespace FleetApp.Ui.Pages
             // reappears; Unknown pushes nothing.
             switch (_settingsService.Settings.StartupPage)
             {
-                case StartupPage.HistoryMap:
+                case StartupPage.History:
                     // The casts hold because the constructor sets Detail to a NavigationPage and
                     // Master to a DevicesListPage.
                     await ((NavigationPage) Detail).PushAsync(new HistoryPositionPage((DevicesListPage) Master));
                     break;
-                case StartupPage.LatestMap:
+                case StartupPage.Position:
                     await ((NavigationPage) Detail).PushAsync(new LatestPositionMaps((DevicesListPage) Master));
                     break;
-                case StartupPage.DrivingBook:
+                case StartupPage.DriversLog:
                     await ((NavigationPage) Detail).PushAsync(new DrivingBookPage((DevicesListPage) Master));
                     break;
-                case StartupPage.Unknown:
+                case StartupPage.Default:
                     break;
             }
         }

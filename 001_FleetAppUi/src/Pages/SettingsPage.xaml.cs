@@ -101,13 +101,13 @@ namespace FleetApp.Ui.Pages
             ViewModel.RememberMe = true;
             ViewModel.AutoStartTimer = true;
             ViewModel.DefaultDevice = null;
-            ViewModel.MapFocus = MapFocusBehavior.User;
+            ViewModel.MapFocus = MapFocusBehavior.FirstDevice;
             // The slider interval goes back to 30.
             ViewModel.SliderInterval = 30;
             ViewModel.MapType = Xamarin.Forms.Maps.MapType.Street;
-            ViewModel.HandlingMode = HandlingMode.RightHanded;
-            ViewModel.StartupPage= StartupPage.Map;
-            ViewModel.MapPinAppearance= PinAppearance.Simple;
+            ViewModel.HandlingMode = HandlingMode.Right;
+            ViewModel.StartupPage= StartupPage.Default;
+            ViewModel.MapPinAppearance= PinAppearance.Default;
         }
 
         private void Dateformat_OnTapped(object sender, EventArgs e)

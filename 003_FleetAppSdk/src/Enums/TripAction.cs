@@ -5,6 +5,7 @@ namespace FleetApp.Sdk.Enums
     /// </summary>
     public enum TripAction
     {
+        Idle = 0,
         Start = 1,
         Stop = 2
     }

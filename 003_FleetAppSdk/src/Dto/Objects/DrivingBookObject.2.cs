@@ -7,7 +7,7 @@ namespace FleetApp.Sdk.Dto.Objects
     /// <summary>
     /// A start or stop entry in the trip logbook; the position fields come from BasePositionObject.
     /// </summary>
-    public class DrivingBookObject : BasePositionObject
+    public partial class DrivingBookObject : BasePositionObject
     {
 
         /// <summary>

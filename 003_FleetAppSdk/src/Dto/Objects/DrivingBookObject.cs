@@ -2,10 +2,8 @@ using Newtonsoft.Json;
 
 namespace FleetApp.Sdk.Dto.Objects
 {
-        public class DrivingBookObject
+        public partial class DrivingBookObject
     {
-        public string Address { get; set; }
-
         /// <summary>
         /// VehicleModel is read from the JSON key City.
         /// </summary>

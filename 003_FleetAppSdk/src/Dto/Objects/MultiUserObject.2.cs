@@ -5,7 +5,7 @@ namespace FleetApp.Sdk.Dto.Objects
     /// <summary>
     /// One shared-vehicle trip; the timestamps stay strings and are never parsed here.
     /// </summary>
-    public class MultiUserObject
+    public partial class MultiUserObject
     {
         public string Alias { get; set; }
 

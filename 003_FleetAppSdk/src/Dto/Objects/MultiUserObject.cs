@@ -3,7 +3,7 @@ using System;
 
 namespace FleetApp.Sdk.Dto.Objects
 {
-    public class MultiUserObject
+    public partial class MultiUserObject
     {
         /// <summary>
         /// Invariant-culture parse of EndTimestamp. It throws on a null or differently shaped stamp

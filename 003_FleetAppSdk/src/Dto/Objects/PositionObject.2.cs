@@ -6,7 +6,7 @@ namespace FleetApp.Sdk.Dto.Objects
     /// <summary>
     /// Current position of a single device, as drawn on the map.
     /// </summary>
-    public class PositionObject : BasePositionObject
+    public partial class PositionObject : BasePositionObject
     {
         private int? satellites;
         public string Alias { get; set; }

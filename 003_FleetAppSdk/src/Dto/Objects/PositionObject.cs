@@ -4,7 +4,7 @@ using Newtonsoft.Json;
 
 namespace FleetApp.Sdk.Dto.Objects
 {
-    public class PositionObject : BasePositionObject
+    public partial class PositionObject : BasePositionObject
     {
         public string Address { get; set; }
 
@@ -22,8 +22,7 @@ namespace FleetApp.Sdk.Dto.Objects
         [JsonProperty("Odometer")]
         public int OdometerMeters { get; set; }
 
-        [JsonProperty("Speed")]
-        public int SpeedKmPerHour { get; set; }
+        public int SpeedKmPerHour { get { return Speed ?? 0; } set { Speed = value; } }
 
         [JsonProperty("IgnitionStatus")]
         public Ignition Ignition { get; set; }

@@ -1,0 +1,146 @@
+using System.Collections.ObjectModel;
+using System.Linq;
+using FleetApp.Core.Helpers;
+using FleetApp.Core.Interfaces.Services;
+using FleetApp.Sdk.Dto.Objects;
+using FleetApp.Sdk.Enums;
+using TK.CustomMap;
+using Xamarin.Forms;
+using Xamarin.Forms.Maps;
+
+namespace FleetApp.Core.ViewModels
+{
+    /// <summary>
+    /// The map state shared by the position and history maps.
+    /// </summary>
+    public abstract class BasePositionViewModel : BaseViewModel
+    {
+        private DeviceObject _selectedDevice;
+        private ObservableCollection<TKCustomMapPin> _customPins = new ObservableCollection<TKCustomMapPin>();
+        private TKCustomMapPin _selectedPin;
+        private MapSpan _mapRegion;
+        private Position _mapCenter;
+        private bool _showUserOnMap;
+
+        protected BasePositionViewModel(IPositionService positionService, IAuthenticationService authService, ISettingsService settingsService)
+        {
+            PositionService = positionService;
+            SettingsService = settingsService;
+            PinSelectedCommand = new Command<TKCustomMapPin>(pin => SelectedPin = pin);
+        }
+
+        public IPositionService PositionService { get; }
+
+        public ISettingsService SettingsService { get; }
+
+        /// <summary>
+        /// Put before the satellite count in each pin's subtitle.
+        /// </summary>
+        public string InfowWindowSubtitleTranslation { get; set; }
+
+        public DeviceObject SelectedDevice
+        {
+            get { return _selectedDevice; }
+            set
+            {
+                _selectedDevice = value;
+                OnPropertyChanged("SelectedDevice");
+            }
+        }
+
+        public string GetDefaultDevice()
+        {
+            return SettingsService.Settings.DefaultDevice;
+        }
+
+        public virtual void ResetPageTitle()
+        {
+        }
+
+        /// <summary>
+        /// One pin per position: the alias as title, the device's colour, the satellites below.
+        /// </summary>
+        public void SetItemsAsync(ListResult result)
+        {
+            var pins = result.Positions.Where(position => position != null).Select(position => new TKCustomMapPin
+            {
+                Position = new Position(position.Latitude, position.Longitude),
+                Title = position.Alias,
+                Subtitle = string.Format("{0}: {1}", InfowWindowSubtitleTranslation, position.Satellites),
+                DefaultPinColor = ColorHelper.GetColor(position.Color)
+            });
+            CustomPins = new ObservableCollection<TKCustomMapPin>(pins);
+        }
+
+        public ObservableCollection<TKCustomMapPin> CustomPins
+        {
+            get { return _customPins; }
+            set
+            {
+                _customPins = value;
+                OnPropertyChanged("CustomPins");
+            }
+        }
+
+        public TKCustomMapPin SelectedPin
+        {
+            get { return _selectedPin; }
+            set
+            {
+                _selectedPin = value;
+                OnPropertyChanged("SelectedPin");
+            }
+        }
+
+        public Command<TKCustomMapPin> PinSelectedCommand { get; }
+
+        public MapSpan MapRegion
+        {
+            get { return _mapRegion; }
+            set
+            {
+                _mapRegion = value;
+                OnPropertyChanged("MapRegion");
+            }
+        }
+
+        public Position MapCenter
+        {
+            get { return _mapCenter; }
+            set
+            {
+                _mapCenter = value;
+                OnPropertyChanged("MapCenter");
+            }
+        }
+
+        public MapType MapType
+        {
+            get { return SettingsService.Settings.MapType; }
+            set
+            {
+                SettingsService.Settings.MapType = value;
+                SettingsService.Save();
+                OnPropertyChanged("MapType");
+                OnPropertyChanged("MapTypeString");
+            }
+        }
+
+        public string MapTypeString => MapType.ToString();
+
+        public bool ShowUserOnMap
+        {
+            get { return _showUserOnMap; }
+            set
+            {
+                _showUserOnMap = value;
+                OnPropertyChanged("ShowUserOnMap");
+            }
+        }
+
+        /// <summary>
+        /// With the all-devices focus the map moves to fit the pins on every reload.
+        /// </summary>
+        public bool CenterMap => SettingsService.Settings.MapFocus == MapFocusBehavior.AllDevices;
+    }
+}
