@@ -10,12 +10,17 @@ namespace FleetApp.Core.Services
     /// </summary>
     internal static class Storage
     {
+        /// <summary>
+        /// A read-only member whose getter throws (a parse of a missing stamp) is left out.
+        /// </summary>
+        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { Formatting = Formatting.Indented, Error = (sender, args) => args.ErrorContext.Handled = true };
+
         private static string Folder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "FleetApp");
 
         public static void Save(string name, object value)
         {
             Directory.CreateDirectory(Folder);
-            File.WriteAllText(Path.Combine(Folder, name + ".json"), JsonConvert.SerializeObject(value, Formatting.Indented));
+            File.WriteAllText(Path.Combine(Folder, name + ".json"), JsonConvert.SerializeObject(value, Settings));
         }
 
         /// <summary>
@@ -32,7 +37,7 @@ namespace FleetApp.Core.Services
         /// </summary>
         public static void SaveAccount(AccountModel account)
         {
-            var saved = JsonConvert.DeserializeObject<AccountModel>(JsonConvert.SerializeObject(account));
+            var saved = JsonConvert.DeserializeObject<AccountModel>(JsonConvert.SerializeObject(account, Settings));
             if (!saved.RememberMe)
                 saved.Password = null;
             Save("account", saved);
