@@ -94,11 +94,11 @@ namespace FleetApp.Core.ViewModels
 
         /// <summary>
         /// Also kept with the signed-in account, which decides whether the next start skips the
-        /// login page.
+        /// login page, so the page shows the account's choice.
         /// </summary>
         public bool RememberMe
         {
-            get { return Settings.RememberMe; }
+            get { return _authService.LoggedOnAccount?.RememberMe ?? Settings.RememberMe; }
             set
             {
                 Settings.RememberMe = value;

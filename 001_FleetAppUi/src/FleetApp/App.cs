@@ -9,6 +9,8 @@ using Connectivity.Plugin;
 using Xamarin.Forms;
 using FleetApp.Core.Helpers;
 using Autofac.Core;
+using System.Globalization;
+using FleetApp.Core.ViewModels;
 
 namespace FleetApp
 {
@@ -29,8 +31,6 @@ namespace FleetApp
         {
             var dialog = Resolve<IUserDialogs>();
             
-            MainPage = new Login();
-            
             var config = Resolve<IConfig>();
             
             // The account restore starts here and runs while the locale and settings are set up;
@@ -38,13 +38,18 @@ namespace FleetApp
             // stays.
             var restoreAccount = config.RestoreAccount();
 
+            await config.RestoreSettings();
+            // The saved language becomes the locale that the block below hands to the resources.
+            DependencyService.Get<ILocalize>().SetLocale(new CultureInfo(Resolve<SettingsViewModel>().LanguageString));
             if (Device.RuntimePlatform == Device.iOS || Device.RuntimePlatform == Device.Android)
             {
                 var ci = DependencyService.Get<ILocalize>().GetCurrentCultureInfo();
                 AppResources.Culture = ci;
                 DependencyService.Get<ILocalize>().SetLocale(ci);
             }
-            await config.RestoreSettings();
+
+            // Made after the locale is set, as the page's texts are read in its language.
+            MainPage = new Login();
 
             if (CrossConnectivity.Current.IsConnected)
             {

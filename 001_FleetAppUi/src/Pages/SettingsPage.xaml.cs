@@ -62,10 +62,13 @@ namespace FleetApp.Ui.Pages
 
         private void Language_OnTapped(object sender, EventArgs e)
         {
-            DialogService.ActionSheet(DialogHelper.CreateConfigFromEnum<Language>(item => { ViewModel.Language = item; },null,false));
-            var culture = new CultureInfo(ViewModel.LanguageString);
-            AppResources.Culture = culture; // set the RESX for resource localization
-            DependencyService.Get<ILocalize>().SetLocale(culture); // set the Thread for locale-aware methods
+            DialogService.ActionSheet(DialogHelper.CreateConfigFromEnum<Language>(item =>
+            {
+                ViewModel.Language = item;
+                var culture = new CultureInfo(ViewModel.LanguageString);
+                AppResources.Culture = culture; // set the RESX for resource localization
+                DependencyService.Get<ILocalize>().SetLocale(culture); // set the Thread for locale-aware methods
+            },null,false));
         }
 
 
