@@ -13,7 +13,7 @@ namespace Phone
     /// <summary>Starts apps on the stand-in phone.</summary>
     public static class Handset
     {
-        public const string Help = "Commands: tap TEXT | type PLACEHOLDER VALUE | toggle TEXT | back | drawer | tab N | quit (an empty line shows the screen again).";
+        public const string Help = "Commands: tap TEXT | doubletap TEXT | type PLACEHOLDER VALUE | toggle TEXT | back | drawer | tab N | quit (an empty line shows the screen again).";
 
         public const string Legend = "<x> button or option, {x} tappable text, > list row, ## group header, [hint: text] entry, (on)/(off) switch.";
 

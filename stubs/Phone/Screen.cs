@@ -85,6 +85,17 @@ namespace Phone
             });
         }
 
+        /// <summary>Double-taps tappable text that has a double-tap recognizer.</summary>
+        public void DoubleTap(string text)
+        {
+            Act(screen =>
+            {
+                CheckNoDialog();
+                var spot = Match(screen, SpotKind.Tap, text) ?? throw NoSuch("to double-tap", text, screen);
+                (spot.DoubleAct ?? throw new ScreenException($"\"{text}\" takes no double tap.")).Invoke();
+            });
+        }
+
         /// <summary>Types into the Entry, Editor or SearchBar with that placeholder, or answers the open
         /// date prompt ("yyyy-MM-dd") or time prompt ("HH:mm"), whatever the placeholder.</summary>
         public void Type(string placeholder, string value)
@@ -176,6 +187,9 @@ namespace Phone
                     break;
                 case "tap":
                     Tap(Unquote(rest));
+                    break;
+                case "doubletap":
+                    DoubleTap(Unquote(rest));
                     break;
                 case "type":
                     var (placeholder, value) = SplitType(rest);

@@ -25,6 +25,7 @@ namespace Phone
         public string Text;
         public Action Act;
         public Action<string> Enter;
+        public Action DoubleAct;
     }
 
     /// <summary>The pages of an app and which of them are on screen.</summary>
@@ -260,7 +261,11 @@ namespace Phone
             Emit(owner != null ? $"{{{text}}}" : text);
             if (owner != null || row != null)
             {
-                Add(SpotKind.Tap, text, owner != null ? () => SendTap(owner) : row);
+                Add(SpotKind.Tap, text, owner != null ? () => SendTap(owner, 1) : row);
+                if (owner != null && owner.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.NumberOfTapsRequired == 2))
+                {
+                    Spots.Last().DoubleAct = () => SendTap(owner, 2);
+                }
             }
         }
 
@@ -387,9 +392,10 @@ namespace Phone
             return view.IsEnabled && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.NumberOfTapsRequired == 1);
         }
 
-        private static void SendTap(View owner)
+        /// <summary>Sends the recognizers for that many taps only (as Android does for a double tap).</summary>
+        private static void SendTap(View owner, int taps)
         {
-            foreach (var tap in owner.GestureRecognizers.OfType<TapGestureRecognizer>().Where(t => t.NumberOfTapsRequired == 1).ToList())
+            foreach (var tap in owner.GestureRecognizers.OfType<TapGestureRecognizer>().Where(t => t.NumberOfTapsRequired == taps).ToList())
             {
                 tap.SendTapped(owner);
             }
