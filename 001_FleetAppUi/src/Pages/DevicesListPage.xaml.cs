@@ -27,9 +27,16 @@ namespace FleetApp.Ui.Pages
         {
             var device = ViewModel.Devices.FirstOrDefault(x => x.Alias == deviceAlias);
 
-            // An alias with no match gives null, which stands for all units. It is reported as it
-            // is: selecting it would report it again through the list's ItemSelected.
-            DeviceChanged?.Invoke(this, device);
+            // An alias with no match gives null, which stands for all units; an unchanged choice
+            // raises nothing.
+            if (ViewModel.SelectedDevice == device)
+                return;
+
+            // The list's SelectedItem is bound to SelectedDevice, so ListView_ItemSelected reports
+            // the change (once) and clears the selection.
+            ViewModel.SetDevice(device);
+
+            ViewModel.SetDevice(null);
         }
 
 
