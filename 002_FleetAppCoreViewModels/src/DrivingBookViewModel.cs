@@ -93,7 +93,8 @@ namespace FleetApp.Core.ViewModels
         {
             get
             {
-                return string.Format("{0} km", DistanceTotal);
+                // One decimal, as the trips are read: a sum of tenths in doubles can end in ...99997.
+                return string.Format("{0:0.#} km", DistanceTotal);
             }
         }
 

@@ -32,9 +32,8 @@ namespace FleetApp.Ui.Pages
             if (ViewModel.SelectedDevice == device)
                 return;
 
+            // The bound selection raises ItemSelected, which reports the device and clears it.
             ViewModel.SetDevice(device);
-
-            OnDeviceChanged();
 
             ViewModel.SetDevice(null);
         }

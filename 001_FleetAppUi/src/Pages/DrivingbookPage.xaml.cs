@@ -167,9 +167,10 @@ namespace FleetApp.Ui.Pages
 
         protected override void OnDisappearing()
         {
-            // Only non-multi-user pages unsubscribe and tear down here; this also dereferences
+            // Only non-multi-user pages unsubscribe and tear down here, once the page has left the
+            // stack (not when a trip's details are pushed over it); this also dereferences
             // _devicesListPage and App.MenuMaster without a null check.
-            if (ViewModel.IsNotMultiUser)
+            if (ViewModel.IsNotMultiUser && !Navigation.NavigationStack.Contains(this))
             {
                 App.MenuMaster.ToolbarItemsVisible = false;
                 _devicesListPage.DeviceChanged -= ReloadTrips;
