@@ -15,7 +15,7 @@ namespace Phone
     {
         public const string Help = "Commands: tap TEXT | type PLACEHOLDER VALUE | toggle TEXT | back | drawer | tab N | quit (an empty line shows the screen again).";
 
-        public const string Legend = "<x> button or option, {x} tappable text, > list row, ## group header, [hint: text] entry, (on)/(off) switch.";
+        public const string Legend = "<x> button or option, {x} tappable text, > list row, ## group header, [hint: text] entry (tapped or typed into by its hint, or without one by the label beside it), (on)/(off) switch.";
 
         private static readonly List<Func<View, string>> _describers = new List<Func<View, string>>();
 

@@ -193,10 +193,15 @@ namespace Phone
                     }
                     break;
                 case Entry entry:
-                    AddEntry(entry.Placeholder, entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : entry.Text, v => entry.Text = v);
+                    AddEntry(entry.Placeholder, entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : entry.Text, v => entry.Text = v, entry);
+                    var name = string.IsNullOrEmpty(entry.Placeholder) ? FieldLabel(entry) : entry.Placeholder;
+                    if (name.Length > 0)
+                    {
+                        Add(SpotKind.Tap, name, () => Focus(entry));
+                    }
                     break;
                 case Editor editor:
-                    AddEntry(editor.Placeholder, editor.Text, v => editor.Text = v);
+                    AddEntry(editor.Placeholder, editor.Text, v => editor.Text = v, editor);
                     break;
                 case SearchBar search:
                     AddEntry(search.Placeholder, search.Text, v => search.Text = v);
@@ -264,10 +269,15 @@ namespace Phone
             }
         }
 
-        private void AddEntry(string placeholder, string text, Action<string> enter)
+        /// <summary>A field without a placeholder is also reached by the label beside it.</summary>
+        private void AddEntry(string placeholder, string text, Action<string> enter, View field = null)
         {
             Emit($"[{placeholder}: {text}]");
             Add(SpotKind.Entry, placeholder, null, enter);
+            if (field != null && string.IsNullOrEmpty(placeholder) && FieldLabel(field).Length > 0)
+            {
+                Add(SpotKind.Entry, FieldLabel(field), null, enter);
+            }
         }
 
         private void AddList(ListView list)
@@ -364,6 +374,36 @@ namespace Phone
             var at = siblings.IndexOf(toggle);
             var label = siblings.Take(at).OfType<Label>().LastOrDefault() ?? siblings.Skip(at + 1).OfType<Label>().FirstOrDefault();
             return label?.Text ?? "";
+        }
+
+        /// <summary>The label beside a field: in a grid the one in its row, else the one before it (or
+        /// before the frame holding it) in its layout.</summary>
+        private static string FieldLabel(View field)
+        {
+            if (field.Parent is Frame frame)
+            {
+                return FieldLabel(frame);
+            }
+            var siblings = Siblings(field).ToList();
+            var label = field.Parent is Grid
+                ? siblings.OfType<Label>().FirstOrDefault(l => Grid.GetRow(l) == Grid.GetRow(field))
+                : siblings.Take(siblings.IndexOf(field)).OfType<Label>().LastOrDefault();
+            return label?.Text ?? "";
+        }
+
+        /// <summary>A tap on a field focuses it; the phone also carries out the app's Focus and
+        /// Unfocus calls on it, as a platform does.</summary>
+        private static void Focus(VisualElement field)
+        {
+            field.FocusChangeRequested -= OnFocusChangeRequested;
+            field.FocusChangeRequested += OnFocusChangeRequested;
+            field.Focus();
+        }
+
+        private static void OnFocusChangeRequested(object sender, VisualElement.FocusRequestArgs e)
+        {
+            ((IVisualElementController) sender).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, e.Focus);
+            e.Result = true;
         }
 
         /// <summary>The view whose tap recognizer a tap on this view reaches: itself, an image beside it
