@@ -26,7 +26,7 @@ namespace FleetApp.Tests
             Assert.Contains("Version  1.0.0.0", login);
 
             SignIn();
-            Assert.Contains("pin Varevogn 1", Screen.WaitFor("All devices"));
+            Assert.Contains("All devices", Screen.WaitFor("pin Varevogn 1"));
         }
 
         [Fact]

@@ -27,16 +27,9 @@ namespace FleetApp.Ui.Pages
         {
             var device = ViewModel.Devices.FirstOrDefault(x => x.Alias == deviceAlias);
 
-            // An alias with no match gives null, which stands for all units; an unchanged choice
-            // raises nothing.
-            if (ViewModel.SelectedDevice == device)
-                return;
-
-            ViewModel.SetDevice(device);
-
-            OnDeviceChanged();
-
-            ViewModel.SetDevice(null);
+            // An alias with no match gives null, which stands for all units. It is reported as it
+            // is: selecting it would report it again through the list's ItemSelected.
+            DeviceChanged?.Invoke(this, device);
         }
 
 

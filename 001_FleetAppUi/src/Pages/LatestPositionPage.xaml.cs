@@ -36,6 +36,17 @@ namespace FleetApp.Ui.Pages
 
             SetupMap();
 
+            // Set before the first load below, which can finish at once: its pins need the
+            // subtitle, and a running timer keeps Load from starting a second one that StopTimer
+            // can't reach.
+            // auto-start timer
+            if (ViewModel.AutoStartTimer)
+            {
+                ViewModel.StartTimer();
+            }
+
+            ViewModel.InfowWindowSubtitleTranslation = AppResources.MapSatellites;
+
             // If we have a default device, selecting it will call the event handler
             if (!string.IsNullOrEmpty(ViewModel.GetDefaultDevice()))
             {
@@ -50,14 +61,6 @@ namespace FleetApp.Ui.Pages
 
             App.MenuMaster.ToolbarItemsVisible = true;
             NavigationPage.SetHasNavigationBar(this, true);
-
-            // auto-start timer
-            if (ViewModel.AutoStartTimer)
-            {
-                ViewModel.StartTimer();
-            }
-
-            ViewModel.InfowWindowSubtitleTranslation = AppResources.MapSatellites;
         }
 
         #region Map
