@@ -73,7 +73,7 @@ namespace FleetApp.Tests
             OpenMap(title: "Lastbil Aarhus");
             var map = Screen.WaitUntilStable();
             Assert.Contains("# Lastbil Aarhus", map);
-            Assert.Single(map.Split('\n').Where(line => line.Contains("pin ")));
+            Assert.Single(map.Split('\n'), line => line.Contains("pin "));
 
             // A single-device account gets that device as its default; the map opens on it again.
             OpenMap("ole", "Trailer Nord");

@@ -17,7 +17,7 @@ namespace FleetApp.Tests
         public void StartShowsTheLoginPageAndRestoresTheSettings()
         {
             Directory.CreateDirectory(AppData);
-            File.WriteAllText(Path.Combine(AppData, "settings.json"), "{\"StartupPage\": 2}");
+            File.WriteAllText(Path.Combine(AppData, "settings.json"), "{\"StartupPage\": 2, \"DefaultDevice\": \"Lastbil Aarhus\"}");
 
             var login = Start().WaitFor("Log in");
             Assert.Contains("[Company: ]", login);
@@ -26,7 +26,9 @@ namespace FleetApp.Tests
             Assert.Contains("Version  1.0.0.0", login);
 
             SignIn();
-            Assert.Contains("# All devices", Screen.WaitFor("pin Varevogn 1"));
+            var map = Screen.WaitFor("pin Lastbil Aarhus");
+            Assert.Contains("# Lastbil Aarhus", map);
+            Assert.DoesNotContain("pin Varevogn 1", map);
         }
 
         [Fact]

@@ -23,8 +23,18 @@ namespace FleetApp.Ui.Pages
         }
 
 
+        private string _waitingAlias;
+
         public void SetDevice(string deviceAlias)
         {
+            // A page opened before the devices have loaded (a start page) gets its device once
+            // they are there, in OnAppearing.
+            if (!ViewModel.Devices.Any())
+            {
+                _waitingAlias = deviceAlias;
+                return;
+            }
+
             var device = ViewModel.Devices.FirstOrDefault(x => x.Alias == deviceAlias);
 
             // An alias with no match gives null, which stands for all units. It is reported as it
@@ -79,6 +89,11 @@ namespace FleetApp.Ui.Pages
         protected override async void OnAppearing()
         {
             await TryTask(async () => { await ViewModel.LoadDevices(); }, AppResources.LoadingErrorLoadDevices);
+            if (_waitingAlias != null && ViewModel.Devices.Any())
+            {
+                SetDevice(_waitingAlias);
+                _waitingAlias = null;
+            }
             base.OnAppearing();
         }
 
