@@ -311,6 +311,8 @@ namespace Phone
             {
                 throw new ObjectDisposedException(nameof(Screen), "The phone has been switched off.");
             }
+            // As a person waits for a loading spinner to go before touching the screen.
+            Poll(_ => TopDialog()?.Kind != DialogKind.Loading, null, "The loading dialog did not go");
             Invoke(() =>
             {
                 Dialogs.DismissToasts();
