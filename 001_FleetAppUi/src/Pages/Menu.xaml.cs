@@ -30,7 +30,7 @@ namespace FleetApp.Ui.Pages
             {
                 if (ViewModel.HasPermission(Sdk.Enums.Rights.History))
                 {
-                    // Starts true so users without LogRequest skip the prompt; logged access needs
+                    // Starts true so users without ConfirmHistoryDriverslog skip the prompt; logged access needs
                     // consent, and declining stays on the menu.
                     var confirmSharePosition = true;
                     if (ViewModel.HasPermission(Sdk.Enums.Rights.ConfirmHistoryDriverslog))

@@ -71,7 +71,7 @@ namespace FleetApp.Ui.Pages
         {
             base.OnAppearing();
             // Runs on every appearance, so the start page is pushed again each time this page
-            // reappears; Unknown pushes nothing.
+            // reappears; Default pushes nothing.
             switch (_settingsService.Settings.StartupPage)
             {
                 case StartupPage.History:
