@@ -25,11 +25,14 @@ namespace FleetApp.Core.ViewModels
         protected BasePositionViewModel(IPositionService positionService, IAuthenticationService authService, ISettingsService settingsService)
         {
             PositionService = positionService;
+            AuthService = authService;
             SettingsService = settingsService;
             PinSelectedCommand = new Command<TKCustomMapPin>(pin => SelectedPin = pin);
         }
 
         public IPositionService PositionService { get; }
+
+        public IAuthenticationService AuthService { get; }
 
         public ISettingsService SettingsService { get; }
 
@@ -59,17 +62,29 @@ namespace FleetApp.Core.ViewModels
 
         /// <summary>
         /// One pin per position: the alias as title, the device's colour, the satellites below.
+        /// The pin appearance setting adds the speed (with the Speed right) or turns the pin to
+        /// the direction. Unless the focus is all devices, the map moves to the first or last pin.
         /// </summary>
         public void SetItemsAsync(ListResult result)
         {
+            var appearance = SettingsService.Settings.MapPinAppearance;
+            var showSpeed = appearance == PinAppearance.Speed && AuthService.HasPermission(Rights.Speed);
             var pins = result.Positions.Where(position => position != null).Select(position => new TKCustomMapPin
             {
                 Position = new Position(position.Latitude, position.Longitude),
                 Title = position.Alias,
-                Subtitle = string.Format("{0}: {1}", InfowWindowSubtitleTranslation, position.Satellites),
-                DefaultPinColor = ColorHelper.GetColor(position.Color)
+                Subtitle = string.Format(showSpeed ? "{0}: {1}, {2} km/h" : "{0}: {1}", InfowWindowSubtitleTranslation, position.Satellites, position.SpeedKmPerHour),
+                DefaultPinColor = ColorHelper.GetColor(position.Color),
+                Rotation = appearance == PinAppearance.Direction ? position.Direction : 0
             });
             CustomPins = new ObservableCollection<TKCustomMapPin>(pins);
+
+            if (CenterMap || !CustomPins.Any())
+                return;
+            var focused = SettingsService.Settings.MapFocus == MapFocusBehavior.LastDevice ? CustomPins.Last() : CustomPins.First();
+            // The focused pin is shown with the 6 km radius the map gives a single pin.
+            MapCenter = focused.Position;
+            MapRegion = MapSpan.FromCenterAndRadius(MapCenter, Distance.FromKilometers(6));
         }
 
         public ObservableCollection<TKCustomMapPin> CustomPins

@@ -18,6 +18,11 @@ namespace TK.CustomMap
         public string Subtitle { get; set; }
 
         public Color DefaultPinColor { get; set; }
+
+        /// <summary>
+        /// Degrees the pin is turned clockwise.
+        /// </summary>
+        public double Rotation { get; set; }
     }
 
     public class TKGenericEventArgs<T> : EventArgs
@@ -93,11 +98,11 @@ namespace TK.CustomMap
         public bool IsRegionChangeAnimated { get; set; }
 
         /// <summary>
-        /// What a map would draw, as text: its type, region and one line per pin.
+        /// What a map would draw, as text: its type, region and one line per pin, with its turn.
         /// </summary>
         public override string ToString()
         {
-            var pins = (CustomPins ?? Enumerable.Empty<TKCustomMapPin>()).Select(p => $"\n  pin {p.Title} {p.DefaultPinColor.ToHex()} ({p.Subtitle}) at {p.Position.Latitude:0.####},{p.Position.Longitude:0.####}");
+            var pins = (CustomPins ?? Enumerable.Empty<TKCustomMapPin>()).Select(p => $"\n  pin {p.Title} {p.DefaultPinColor.ToHex()} ({p.Subtitle}) at {p.Position.Latitude:0.####},{p.Position.Longitude:0.####}{(p.Rotation != 0 ? $" turned {p.Rotation:0}" : "")}");
             return base.ToString() + string.Concat(pins);
         }
     }

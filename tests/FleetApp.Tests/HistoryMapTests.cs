@@ -91,6 +91,32 @@ namespace FleetApp.Tests
             Assert.Empty(Screen.Errors);
         }
 
+        [Fact]
+        public void PinsShowTheSpeedWithTheSpeedRightOrTurnToTheDirection()
+        {
+            Directory.CreateDirectory(AppData);
+            // Speed for an account with the right and one without it, then Direction.
+            var cases = new[]
+            {
+                (1, "fuld", "(Satellites: 6, 99 km/h) at 55.6614,12.3211"),
+                (1, "firma", "(Satellites: 6) at 55.6614,12.3211"),
+                (2, "fuld", "(Satellites: 6) at 55.6797,12.5675 turned 263")
+            };
+            foreach (var (appearance, username, pin) in cases)
+            {
+                File.WriteAllText(Path.Combine(AppData, "settings.json"), "{\"MapPinAppearance\": " + appearance + "}");
+                SignIn(username).WaitFor("Log out");
+                Screen.Tap("History");
+                Screen.WaitFor("# History");
+                Screen.Tap("From");
+                Screen.Type("Date", "2026-12-01");
+                Screen.Tap("Varevogn 1");
+                Screen.WaitFor("pin Varevogn 1");
+                Assert.Contains("pin Varevogn 1 #FFFF0000 " + pin, Screen.WaitUntilGone("Loading positions"));
+            }
+            Assert.Empty(Screen.Errors);
+        }
+
         private int Expected(DateTime from, DateTime to)
         {
             var device = Server.Store.Companies[0].Devices.Single(d => d.Alias == "Varevogn 1");

@@ -47,8 +47,9 @@ namespace FleetApp.Tests
         [Fact]
         public void PickingADeviceInTheDrawerShowsItsPinAndShowAllDevicesBringsThemBack()
         {
-            var map = OpenMap();
-            Assert.Contains("region 56.26,9.5", map);
+            // The first pins always fit the map to them all; later ones move it to the first pin.
+            OpenMap();
+            var map = Screen.WaitFor("region 56.224,11.052 ±261.8 km");
             Assert.Contains("pin Varevogn 1 #FFFF0000 (Satellites: 11) at 55.676,12.5646", map);
             Assert.Contains("pin Kranbil Aalborg", map);
 
@@ -57,12 +58,25 @@ namespace FleetApp.Tests
             Screen.Tap("Varevogn 2");
             map = Screen.WaitUntilGone("pin Varevogn 1");
             Assert.Contains("# Varevogn 2", map);
+            Assert.Contains("region 55.4,10.406 ±6 km", map);
             Assert.Contains("pin Varevogn 2 #FF0000FF (Satellites: 12) at 55.4002,10.4056", map);
             Assert.DoesNotContain("drawer:", map);
 
             Screen.Drawer();
             Screen.Tap("Show all devices");
-            Assert.Contains("# All devices", Screen.WaitFor("pin Varevogn 1"));
+            Assert.Contains("# All devices", Screen.WaitFor("region 55.676,12.565 ±6 km"));
+            Assert.Empty(Screen.Errors);
+        }
+
+        [Fact]
+        public void TheLastDeviceFocusMovesTheMapToTheLastPin()
+        {
+            Settings("{\"MapFocus\": 1}");
+            OpenMap();
+            Screen.WaitFor("region 56.224,11.052 ±261.8 km");
+            Screen.Drawer();
+            Screen.Tap("Show all devices");
+            Screen.WaitFor("region 57.048,9.922 ±6 km");
             Assert.Empty(Screen.Errors);
         }
 
@@ -115,17 +129,30 @@ namespace FleetApp.Tests
             Settings("{\"MapRefreshInterval\": 2}");
             OpenMap();
             var latest = Server.Store.Companies.First().Devices.First().Positions.Last();
+            var user = Server.Store.Companies.First().Users.First(u => u.Username == "fuld");
             var satellites = latest.Satellites;
             try
             {
+                // While the server refuses the session the reloads fail; the next one after that
+                // still comes.
                 lock (Server.Store.Sync)
+                {
                     latest.Satellites = 99;
+                    user.Password = "changed";
+                }
+                Thread.Sleep(4500);
+                Assert.DoesNotContain("Satellites: 99", Screen.Render());
+                lock (Server.Store.Sync)
+                    user.Password = "fuld123";
                 Assert.Contains("pin Varevogn 1 #FFFF0000 (Satellites: 99)", Screen.WaitFor("Satellites: 99"));
             }
             finally
             {
                 lock (Server.Store.Sync)
+                {
                     latest.Satellites = satellites;
+                    user.Password = "fuld123";
+                }
             }
 
             Screen.Tap("0");

@@ -73,7 +73,8 @@ namespace FleetApp.Core.Helpers
     public static class RepeatingTaskHelper
     {
         /// <summary>
-        /// Waits the interval, then runs the action, until the token is cancelled.
+        /// Waits the interval, then runs the action, until the token is cancelled. An error from
+        /// the action is dropped, so one failed tick does not stop the next.
         /// </summary>
         public static async Task Run(Func<Task> action, TimeSpan interval, CancellationToken token)
         {
@@ -82,7 +83,14 @@ namespace FleetApp.Core.Helpers
                 while (!token.IsCancellationRequested)
                 {
                     await Task.Delay(interval, token);
-                    await action();
+                    try
+                    {
+                        await action();
+                    }
+                    catch (Exception)
+                    {
+                        // A failed tick does not end the loop; the next tick tries again.
+                    }
                 }
             }
             catch (TaskCanceledException)
