@@ -217,9 +217,8 @@ namespace FleetApp.Core.ViewModels
                         var stopAddress = log.Address;
                         var stopMileage = log.Mileage;
                         openTrip = TripAction.Stop;
-                        // This is start minus stop, so for a normal trip the span is negative; the
-                        // time total adds up the same signed values.
-                        var tripTimeSpan = startTime.Subtract(stopTime);
+                        // This is stop minus start; the time total adds up the same values.
+                        var tripTimeSpan = stopTime.Subtract(startTime);
                         TimeSpan? parkTime =
                             lastStop.HasValue ? (TimeSpan?)startTime.Subtract(lastStop.Value) : null;
                         // lastStop is updated even when the trip is filtered out below, so park

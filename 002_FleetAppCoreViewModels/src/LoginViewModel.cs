@@ -37,9 +37,9 @@ namespace FleetApp.Core.ViewModels
         {
             Company = _authService.LoggedOnAccount.Company;
             Username = _authService.LoggedOnAccount.Username;
-            // The password and the RememberMe flag are copied only when RememberMe is already true
-            // on this view model.
-            if (!RememberMe) return;
+            // The password and the RememberMe flag are copied only when the account asked to be
+            // remembered.
+            if (!_authService.LoggedOnAccount.RememberMe) return;
             Password = _authService.LoggedOnAccount.Password;
             RememberMe = _authService.LoggedOnAccount.RememberMe;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using FleetApp.Core.Interfaces.Services;
@@ -51,9 +52,6 @@ namespace FleetApp.Core.ViewModels
             get { return _liter; }
             set
             {
-                // Every dot is removed, so "12.5" becomes "125". The setter throws on null.
-                if (value.Contains("."))
-                    value = value.Replace(".", string.Empty);
                 _liter = value;
                 OnPropertyChanged(nameof(Liter));
             }
@@ -76,8 +74,9 @@ namespace FleetApp.Core.ViewModels
                 return;
             // The trip ends now, not when this page was built.
             StopDate = DateTime.Now;
+            // Litres go out whole, so "12.5" is sent as 13.
             MultiUserDevice = await TryTask(async () => await MultiUserService.EndTrip(MultiUserDevice.ModuleId.Value, StartDate.ToEpochSeconds(), StopDate.ToEpochSeconds(),
-                Note, string.IsNullOrEmpty(Liter + Price) ? null : (int?)RefueledGasDate.ToEpochSeconds(), int.TryParse(Liter, out var tmp) ? tmp : 0, Price));
+                Note, string.IsNullOrEmpty(Liter + Price) ? null : (int?)RefueledGasDate.ToEpochSeconds(), decimal.TryParse(Liter, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var tmp) ? (int)Math.Round(tmp, MidpointRounding.AwayFromZero) : 0, Price));
         }
     }
 }

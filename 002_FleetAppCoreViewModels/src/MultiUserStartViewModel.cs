@@ -36,6 +36,7 @@ namespace FleetApp.Core.ViewModels
         public override void Dispose()
         {
             Source.Cancel();
+            Source.Dispose();
             base.Dispose();
         }
     }

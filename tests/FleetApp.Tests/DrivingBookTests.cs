@@ -46,6 +46,7 @@ namespace FleetApp.Tests
             Assert.Contains("## {Wednesday 02-12-2026}  > 06:45  Vestergade 70, 5000 Odense C  0.00:45  {Business}  54.8 km | 07:31 | Algade 6, 5500 Middelfart", book);
             Assert.Contains("> 13:30  Algade 6, 5500 Middelfart  0.00:46  {Other}  54.8 km | 14:16 | Vestergade 70, 5000 Odense C", book);
             Assert.Equal(6, Logbook.DriversLogCollection.Count);
+            Assert.Equal(235, (int)Logbook.TimeTotal.TotalMinutes);
 
             Screen.Tap("Thursday 03-12-2026");
             Screen.WaitFor("Go to date");
@@ -110,6 +111,28 @@ namespace FleetApp.Tests
             Screen.WaitUntilStable();
             Assert.DoesNotContain("Saved", Screen.Render());
             Assert.Equal("", Server.Store.FindLogEntry(null, 3).Note);
+
+            // A save the server refuses shows its error, not success, and the list keeps the old note.
+            var user = Server.Store.Companies.First().Users.First(u => u.Username == "fuld");
+            try
+            {
+                lock (Server.Store.Sync)
+                    user.Password = "changed";
+                Screen.Type("", "Kort");
+                Screen.Tap("Save");
+                Screen.WaitFor("<OK>");
+                Screen.WaitUntilStable();
+            }
+            finally
+            {
+                lock (Server.Store.Sync)
+                    user.Password = "fuld123";
+            }
+            Assert.DoesNotContain("Saved", Screen.Render());
+            Screen.Tap("OK");
+            Screen.Back();
+            Screen.WaitFor("Total");
+            Assert.Equal("", Logbook.DriversLogCollection.Single(t => t.RecId == 3).TripNote);
             Assert.Empty(Screen.Errors);
         }
     }

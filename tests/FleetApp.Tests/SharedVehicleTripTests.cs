@@ -40,7 +40,7 @@ namespace FleetApp.Tests
             Assert.Equal(100102, stop.ModuleId);
             Assert.Equal("Delivery to Vejle", stop.Note);
             Assert.Equal(new DateTimeOffset(new DateTime(2026, 12, 13, 7, 30, 0)).ToUnixTimeSeconds(), stop.Date);
-            Assert.Equal(125, stop.Liter);
+            Assert.Equal(13, stop.Liter);
             Assert.Equal("180.50", stop.Price);
             Assert.InRange(stop.StopTimestamp, stop.StartTimestamp, DateTimeOffset.Now.ToUnixTimeSeconds());
             Assert.Empty(Screen.Errors);

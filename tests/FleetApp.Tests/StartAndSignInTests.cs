@@ -80,9 +80,12 @@ namespace FleetApp.Tests
             SignIn(rememberMe: true).WaitFor("Log out");
             Start().WaitFor("Log out");
             Screen.Tap("Log out");
-            Screen.WaitFor("Log in");
+            var login = Screen.WaitFor("Log in");
+            Assert.Contains("[Password: *******]", login);
+            Assert.Contains("Remember me  (on)", login);
 
-            SignIn("multi", rememberMe: true).WaitFor("New trip");
+            // Remember me is still on from the last sign-in.
+            SignIn("multi").WaitFor("New trip");
             Start().WaitFor("New trip");
         }
 

@@ -72,14 +72,16 @@ namespace FleetApp.Ui.Pages
                 if (!accepted) return;
             }
 
-            // The loading indicator closes when _action finishes or throws; the success message
-            // shows only if it finished without throwing.
+            // The loading indicator closes when _action finishes or throws; an error shows as an
+            // alert, and the success message only if it finished without throwing.
+            bool saved;
             using (DialogService.Loading(AppResources.LoadingUpdateTrip))
             {
-                await _action(Item);
+                saved = await TryTask(async () => { await _action(Item); return true; });
             }
 
-            DialogShowSuccess(AppResources.SavedPrompt);
+            if (saved)
+                DialogShowSuccess(AppResources.SavedPrompt);
         }
         #endregion
     }

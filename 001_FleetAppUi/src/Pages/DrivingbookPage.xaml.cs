@@ -119,10 +119,10 @@ namespace FleetApp.Ui.Pages
 
             var page = new DrivingBookDetailedPage(async driversLog =>
             {
-                await TryTask(async () => { await ViewModel.UpdateDrivingBookItem(driversLog); });
+                await ViewModel.UpdateDrivingBookItem(driversLog);
 
-                // The list item is updated from the edited copy after the update call, so its type
-                // and note change on screen.
+                // The list item is updated from the edited copy after the update call succeeds, so
+                // its type and note change on screen; an error reaches the details page.
                 driverslog.TripTypeFrom = driversLog.TripTypeFrom;
                 driverslog.TripNote = driversLog.TripNote;
             }, driverslog, ViewModel.CheckPermission(Rights.DriverslogOtherDisabled) ? new[] {TripType.Other.ToString()} : null);

@@ -72,9 +72,8 @@ namespace FleetApp.Ui.Pages
         {
             foreach (var item in _pages)
             {
-                // The "as" cast yields null for pages of another type, which are then skipped.
-                var page = item.Value as ContentPageExtended<BaseViewModel>;
-                page?.PageBeingDestroyed();
+                // Each page's view model is its binding context, released as PageBeingDestroyed does.
+                (item.Value.BindingContext as BaseViewModel)?.Dispose();
             }
 
             base.OnDisappearing();

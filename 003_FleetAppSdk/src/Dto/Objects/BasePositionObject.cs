@@ -20,7 +20,7 @@ namespace FleetApp.Sdk.Dto.Objects
         {
             get
             {
-                return DateTime.ParseExact(this.TimeStamp, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.CurrentCulture);
+                return DateTime.ParseExact(this.TimeStamp, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             }
         }
     }
