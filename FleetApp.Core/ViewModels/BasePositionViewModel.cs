@@ -39,7 +39,7 @@ namespace FleetApp.Core.ViewModels
         /// <summary>
         /// Put before the satellite count in each pin's subtitle.
         /// </summary>
-        public string InfowWindowSubtitleTranslation { get; set; }
+        public string InfoWindowSubtitleTranslation { get; set; }
 
         public DeviceObject SelectedDevice
         {
@@ -65,7 +65,7 @@ namespace FleetApp.Core.ViewModels
         /// The pin appearance setting adds the speed (with the Speed right) or turns the pin to
         /// the direction. Unless the focus is all devices, the map moves to the first or last pin.
         /// </summary>
-        public void SetItemsAsync(ListResult result)
+        public void SetItems(ListResult result)
         {
             var appearance = SettingsService.Settings.MapPinAppearance;
             var showSpeed = appearance == PinAppearance.Speed && AuthService.HasPermission(Rights.Speed);
@@ -73,7 +73,7 @@ namespace FleetApp.Core.ViewModels
             {
                 Position = new Position(position.Latitude, position.Longitude),
                 Title = position.Alias,
-                Subtitle = string.Format(showSpeed ? "{0}: {1}, {2} km/h" : "{0}: {1}", InfowWindowSubtitleTranslation, position.Satellites, position.SpeedKmPerHour),
+                Subtitle = string.Format(showSpeed ? "{0}: {1}, {2} km/h" : "{0}: {1}", InfoWindowSubtitleTranslation, position.Satellites, position.SpeedKmPerHour),
                 DefaultPinColor = ColorHelper.GetColor(position.Color),
                 Rotation = appearance == PinAppearance.Direction ? position.Direction : 0
             });

@@ -38,17 +38,17 @@ namespace FleetApp.Core.ViewModels
 
                 var positionDto = await this.TryTask(async () => await PositionService.GetPosition(SelectedDevice.ModuleId));
 
-                // A single position is wrapped in a list so both branches feed SetItemsAsync the
+                // A single position is wrapped in a list so both branches feed SetItems the
                 // same shape.
                 positionsDto.Positions.Add(positionDto.PositionObject);
 
-                SetItemsAsync(positionsDto);
+                SetItems(positionsDto);
                 PageTitle = positionsDto.Positions.First().Alias;
             }
             else
             {
                 PageTitle = "AllDevicesName";
-                SetItemsAsync(await this.TryTask(async () => await PositionService.GetPositions()));
+                SetItems(await this.TryTask(async () => await PositionService.GetPositions()));
             }
 
             // Load is also called from the timer tick; the TimerRunning check keeps a timer-driven

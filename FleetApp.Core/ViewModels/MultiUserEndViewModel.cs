@@ -76,7 +76,7 @@ namespace FleetApp.Core.ViewModels
             StopDate = DateTime.Now;
             // Litres go out whole, so "12.5" is sent as 13.
             MultiUserDevice = await TryTask(async () => await MultiUserService.EndTrip(MultiUserDevice.ModuleId.Value, StartDate.ToEpochSeconds(), StopDate.ToEpochSeconds(),
-                Note, string.IsNullOrEmpty(Liter + Price) ? null : (int?)RefueledGasDate.ToEpochSeconds(), decimal.TryParse(Liter, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var tmp) ? (int)Math.Round(tmp, MidpointRounding.AwayFromZero) : 0, Price));
+                Note, string.IsNullOrEmpty(Liter + Price) ? null : (int?)RefueledGasDate.ToEpochSeconds(), decimal.TryParse(Liter, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var liters) ? (int)Math.Round(liters, MidpointRounding.AwayFromZero) : 0, Price));
         }
     }
 }

@@ -16,6 +16,6 @@ namespace FleetApp.Sdk.Interfaces
         /// </summary>
         string CreateToken(AuthenticationParams parameters);
         Task Deauthenticate();
-        Task Authenticate(string apiKey, string AuthToken);
+        Task Authenticate(string apiKey, string authToken);
     }
 }

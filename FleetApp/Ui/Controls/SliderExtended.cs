@@ -6,12 +6,12 @@ namespace FleetApp.Ui.Controls
 {
     public class SliderExtended : Slider
     {
-        public static readonly BindableProperty CurrentStepValueProperty = BindableProperty.Create(propertyName: "StepValue", returnType: typeof(double), declaringType: typeof(SliderExtended), defaultValue: 0.0);
+        public static readonly BindableProperty StepValueProperty = BindableProperty.Create(propertyName: "StepValue", returnType: typeof(double), declaringType: typeof(SliderExtended), defaultValue: 0.0);
 
         public double StepValue
         {
-            get { return (double)GetValue(CurrentStepValueProperty); }
-            set { SetValue(CurrentStepValueProperty, value); }
+            get { return (double)GetValue(StepValueProperty); }
+            set { SetValue(StepValueProperty, value); }
         }
 
         public SettingsModel CurrentBinding;

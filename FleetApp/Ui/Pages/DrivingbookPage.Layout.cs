@@ -8,7 +8,7 @@ namespace FleetApp.Ui.Pages
 {
     public partial class DrivingBookPage : ContentPageExtended<DrivingBookViewModel>
     {
-        private ListView ListView;
+        private ListView TripsListView;
 
         /// <summary>
         /// Makes the day header cell for the list's group header template.
@@ -37,186 +37,186 @@ namespace FleetApp.Ui.Pages
         }
 
         /// <summary>
-        /// Builds the page in code; ListView must be assigned after its templates and handlers are
-        /// attached.
+        /// Builds the page in code; TripsListView must be assigned after its templates and handlers
+        /// are attached.
         /// </summary>
         private void InitializeComponent()
         {
-            var converter__AlternatingRowsConverter = new AlternatingRowsConverter();
-            var converter__ValueToTranslationConverter = new ValueToTranslationConverter();
-            this.Resources = new ResourceDictionary();
-            this.Resources.Add("AlternatingRowsConverter", converter__AlternatingRowsConverter);
-            this.Resources.Add("UiTranslator", converter__ValueToTranslationConverter);
-            this.SetBinding(Page.TitleProperty, new Xamarin.Forms.Binding("PageTitle", BindingMode.Default, converter__ValueToTranslationConverter));
+            var alternatingRowsConverter = new AlternatingRowsConverter();
+            var translationConverter = new ValueToTranslationConverter();
+            Resources = new ResourceDictionary();
+            Resources.Add("AlternatingRowsConverter", alternatingRowsConverter);
+            Resources.Add("UiTranslator", translationConverter);
+            SetBinding(Page.TitleProperty, new Binding("PageTitle", BindingMode.Default, translationConverter));
 
-            var GridRoot = new Grid { RowSpacing = 0.0 };
-            GridRoot.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-            GridRoot.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
-            GridRoot.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            var pageGrid = new Grid { RowSpacing = 0.0 };
+            pageGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            pageGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+            pageGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 
-            var GridRowLayoutHorizontal = new Grid
+            var totalsGrid = new Grid
             {
-                BackgroundColor = new Color(1.0, 1.0, 1.0, 1.0),
+                BackgroundColor = Color.White,
                 Padding = new Thickness(7.0)
             };
-            Grid.SetRow(GridRowLayoutHorizontal, 0);
-            GridRowLayoutHorizontal.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            GridRowLayoutHorizontal.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            GridRowLayoutHorizontal.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            Grid.SetRow(totalsGrid, 0);
+            totalsGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            totalsGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            totalsGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
-            var StackLayoutRoot = new StackLayout
+            var timeTotalLayout = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.CenterAndExpand
             };
-            Grid.SetColumn(StackLayoutRoot, 0);
-            var ImageRoot = new Image
+            Grid.SetColumn(timeTotalLayout, 0);
+            var timeIcon = new Image
             {
-                Source = (ImageSource)new ImageSourceConverter().ConvertFromInvariantString("icon_time.png"),
+                Source = ImageSource.FromFile("icon_time.png"),
                 WidthRequest = 17.0,
                 HeightRequest = 17.0
             };
-            StackLayoutRoot.Children.Add(ImageRoot);
-            var LabelRoot = new Label
+            timeTotalLayout.Children.Add(timeIcon);
+            var timeTotalLabel = new Label
             {
                 FontSize = 14.0,
                 TextColor = Color.Black
             };
-            LabelRoot.SetBinding(Label.TextProperty, new Xamarin.Forms.Binding("TimeTotalString"));
-            StackLayoutRoot.Children.Add(LabelRoot);
-            GridRowLayoutHorizontal.Children.Add(StackLayoutRoot);
+            timeTotalLabel.SetBinding(Label.TextProperty, new Binding("TimeTotalString"));
+            timeTotalLayout.Children.Add(timeTotalLabel);
+            totalsGrid.Children.Add(timeTotalLayout);
 
-            var LabelRoot2 = new Label
+            var overallLabel = new Label
             {
-                Text = (string)((IMarkupExtension)new TranslateExtension { Text = "Overall" }).ProvideValue(null),
+                Text = (string)new TranslateExtension { Text = "Overall" }.ProvideValue(null),
                 FontSize = 14.0,
                 HorizontalTextAlignment = TextAlignment.Center,
                 TextColor = Color.Black
             };
-            Grid.SetColumn(LabelRoot2, 1);
-            GridRowLayoutHorizontal.Children.Add(LabelRoot2);
+            Grid.SetColumn(overallLabel, 1);
+            totalsGrid.Children.Add(overallLabel);
 
-            var StackLayoutRoot2 = new StackLayout
+            var distanceTotalLayout = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.CenterAndExpand
             };
-            Grid.SetColumn(StackLayoutRoot2, 2);
-            var ImageRoot2 = new Image
+            Grid.SetColumn(distanceTotalLayout, 2);
+            var distanceIcon = new Image
             {
-                Source = (ImageSource)new ImageSourceConverter().ConvertFromInvariantString("icon_distance.png"),
+                Source = ImageSource.FromFile("icon_distance.png"),
                 WidthRequest = 17.0,
                 HeightRequest = 17.0
             };
-            StackLayoutRoot2.Children.Add(ImageRoot2);
-            var LabelRoot3 = new Label
+            distanceTotalLayout.Children.Add(distanceIcon);
+            var distanceTotalLabel = new Label
             {
                 FontSize = 14.0,
                 TextColor = Color.Black
             };
-            LabelRoot3.SetBinding(Label.TextProperty, new Xamarin.Forms.Binding("DistanceTotalString"));
-            StackLayoutRoot2.Children.Add(LabelRoot3);
-            GridRowLayoutHorizontal.Children.Add(StackLayoutRoot2);
-            GridRoot.Children.Add(GridRowLayoutHorizontal);
+            distanceTotalLabel.SetBinding(Label.TextProperty, new Binding("DistanceTotalString"));
+            distanceTotalLayout.Children.Add(distanceTotalLabel);
+            totalsGrid.Children.Add(distanceTotalLayout);
+            pageGrid.Children.Add(totalsGrid);
 
-            var LabelRoot4 = new Label
+            var noItemsLabel = new Label
             {
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center
             };
-            Grid.SetRow(LabelRoot4, 1);
-            LabelRoot4.SetBinding(VisualElement.IsVisibleProperty, new Xamarin.Forms.Binding("ItemsEmpty"));
-            LabelRoot4.Text = (string)((IMarkupExtension)new TranslateExtension { Text = "PageDrivingBookNoItems" }).ProvideValue(null);
-            GridRoot.Children.Add(LabelRoot4);
+            Grid.SetRow(noItemsLabel, 1);
+            noItemsLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("ItemsEmpty"));
+            noItemsLabel.Text = (string)new TranslateExtension { Text = "PageDrivingBookNoItems" }.ProvideValue(null);
+            pageGrid.Children.Add(noItemsLabel);
 
-            var ListViewRoot = new ListView(ListViewCachingStrategy.RecycleElement);
-            Grid.SetRow(ListViewRoot, 1);
-            ListViewRoot.IsPullToRefreshEnabled = false;
-            ListViewRoot.SetBinding(ItemsView<Cell>.ItemsSourceProperty, new Xamarin.Forms.Binding("LogObjectsGrouped"));
-            ListViewRoot.GroupDisplayBinding = new Xamarin.Forms.Binding("Key");
-            ListViewRoot.HasUnevenRows = true;
-            ListViewRoot.ItemSelected += this.TripsListView_OnItemSelected;
-            ListViewRoot.IsGroupingEnabled = true;
-            ListViewRoot.SeparatorVisibility = SeparatorVisibility.None;
-            ListViewRoot.GroupHeaderTemplate = new DataTemplate(new GroupHeaderTemplateLoader { root = this }.LoadDataTemplate);
-            ListViewRoot.ItemTemplate = new DataTemplate(new ItemTemplateLoader { root = this }.LoadDataTemplate);
-            GridRoot.Children.Add(ListViewRoot);
-            ListView = ListViewRoot;
+            var tripsListView = new ListView(ListViewCachingStrategy.RecycleElement);
+            Grid.SetRow(tripsListView, 1);
+            tripsListView.IsPullToRefreshEnabled = false;
+            tripsListView.SetBinding(ItemsView<Cell>.ItemsSourceProperty, new Binding("LogObjectsGrouped"));
+            tripsListView.GroupDisplayBinding = new Binding("Key");
+            tripsListView.HasUnevenRows = true;
+            tripsListView.ItemSelected += TripsListView_OnItemSelected;
+            tripsListView.IsGroupingEnabled = true;
+            tripsListView.SeparatorVisibility = SeparatorVisibility.None;
+            tripsListView.GroupHeaderTemplate = new DataTemplate(new GroupHeaderTemplateLoader { root = this }.LoadDataTemplate);
+            tripsListView.ItemTemplate = new DataTemplate(new ItemTemplateLoader { root = this }.LoadDataTemplate);
+            pageGrid.Children.Add(tripsListView);
+            TripsListView = tripsListView;
 
-            var GridRoot20 = new Grid
+            var datesGrid = new Grid
             {
                 ColumnSpacing = 3.0,
                 BackgroundColor = new Color(0.0, 0.0, 0.0, 0.13333334028720856),
                 Padding = new Thickness(3.0)
             };
-            Grid.SetRow(GridRoot20, 2);
-            GridRoot20.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            GridRoot20.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            Grid.SetRow(datesGrid, 2);
+            datesGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            datesGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
-            var FrameRoot16 = new Frame
+            var dateFromFrame = new Frame
             {
                 Padding = new Thickness(6.0),
                 HasShadow = false
             };
-            Grid.SetColumn(FrameRoot16, 0);
-            FrameRoot16.SetBinding(VisualElement.IsEnabledProperty, new Xamarin.Forms.Binding("IsNotMultiUser"));
-            var StackLayoutRoot17 = new StackLayout { Spacing = 1.0 };
-            var TapGestureRecognizerRoot7 = new TapGestureRecognizer();
-            TapGestureRecognizerRoot7.Tapped += this.DateFrom_Tapped;
-            StackLayoutRoot17.GestureRecognizers.Add(TapGestureRecognizerRoot7);
-            var TapGestureRecognizerRoot8 = new TapGestureRecognizer { NumberOfTapsRequired = 2 };
-            TapGestureRecognizerRoot8.Tapped += this.DateFrom_DoubleTapped;
-            StackLayoutRoot17.GestureRecognizers.Add(TapGestureRecognizerRoot8);
-            var LabelRoot23 = new Label
+            Grid.SetColumn(dateFromFrame, 0);
+            dateFromFrame.SetBinding(VisualElement.IsEnabledProperty, new Binding("IsNotMultiUser"));
+            var dateFromLayout = new StackLayout { Spacing = 1.0 };
+            var dateFromTap = new TapGestureRecognizer();
+            dateFromTap.Tapped += DateFrom_Tapped;
+            dateFromLayout.GestureRecognizers.Add(dateFromTap);
+            var dateFromDoubleTap = new TapGestureRecognizer { NumberOfTapsRequired = 2 };
+            dateFromDoubleTap.Tapped += DateFrom_DoubleTapped;
+            dateFromLayout.GestureRecognizers.Add(dateFromDoubleTap);
+            var dateFromCaption = new Label
             {
-                Text = (string)((IMarkupExtension)new TranslateExtension { Text = "DateFromName" }).ProvideValue(null),
+                Text = (string)new TranslateExtension { Text = "DateFromName" }.ProvideValue(null),
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 TextColor = Color.Black,
                 FontSize = 15.0
             };
-            StackLayoutRoot17.Children.Add(LabelRoot23);
-            var LabelRoot24 = new Label();
-            LabelRoot24.SetBinding(Label.TextProperty, new Xamarin.Forms.Binding("DateFromFormatted"));
-            LabelRoot24.HorizontalOptions = LayoutOptions.CenterAndExpand;
-            LabelRoot24.TextColor = Color.Black;
-            LabelRoot24.FontSize = 14.0;
-            StackLayoutRoot17.Children.Add(LabelRoot24);
-            FrameRoot16.Content = StackLayoutRoot17;
-            GridRoot20.Children.Add(FrameRoot16);
+            dateFromLayout.Children.Add(dateFromCaption);
+            var dateFromLabel = new Label();
+            dateFromLabel.SetBinding(Label.TextProperty, new Binding("DateFromFormatted"));
+            dateFromLabel.HorizontalOptions = LayoutOptions.CenterAndExpand;
+            dateFromLabel.TextColor = Color.Black;
+            dateFromLabel.FontSize = 14.0;
+            dateFromLayout.Children.Add(dateFromLabel);
+            dateFromFrame.Content = dateFromLayout;
+            datesGrid.Children.Add(dateFromFrame);
 
-            var FrameRoot17 = new Frame
+            var dateToFrame = new Frame
             {
                 Padding = new Thickness(6.0),
                 HasShadow = false
             };
-            Grid.SetColumn(FrameRoot17, 1);
-            FrameRoot17.SetBinding(VisualElement.IsEnabledProperty, new Xamarin.Forms.Binding("IsNotMultiUser"));
-            var StackLayoutRoot18 = new StackLayout { Spacing = 1.0 };
-            var TapGestureRecognizerRoot9 = new TapGestureRecognizer();
-            TapGestureRecognizerRoot9.Tapped += this.DateTo_Tapped;
-            StackLayoutRoot18.GestureRecognizers.Add(TapGestureRecognizerRoot9);
-            var TapGestureRecognizerRoot10 = new TapGestureRecognizer { NumberOfTapsRequired = 2 };
-            TapGestureRecognizerRoot10.Tapped += this.DateTo_DoubleTapped;
-            StackLayoutRoot18.GestureRecognizers.Add(TapGestureRecognizerRoot10);
-            var LabelRoot25 = new Label
+            Grid.SetColumn(dateToFrame, 1);
+            dateToFrame.SetBinding(VisualElement.IsEnabledProperty, new Binding("IsNotMultiUser"));
+            var dateToLayout = new StackLayout { Spacing = 1.0 };
+            var dateToTap = new TapGestureRecognizer();
+            dateToTap.Tapped += DateTo_Tapped;
+            dateToLayout.GestureRecognizers.Add(dateToTap);
+            var dateToDoubleTap = new TapGestureRecognizer { NumberOfTapsRequired = 2 };
+            dateToDoubleTap.Tapped += DateTo_DoubleTapped;
+            dateToLayout.GestureRecognizers.Add(dateToDoubleTap);
+            var dateToCaption = new Label
             {
-                Text = (string)((IMarkupExtension)new TranslateExtension { Text = "DateToName" }).ProvideValue(null),
+                Text = (string)new TranslateExtension { Text = "DateToName" }.ProvideValue(null),
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 TextColor = Color.Black,
                 FontSize = 15.0
             };
-            StackLayoutRoot18.Children.Add(LabelRoot25);
-            var LabelRoot26 = new Label();
-            LabelRoot26.SetBinding(Label.TextProperty, new Xamarin.Forms.Binding("DateToFormatted"));
-            LabelRoot26.HorizontalOptions = LayoutOptions.CenterAndExpand;
-            LabelRoot26.TextColor = Color.Black;
-            LabelRoot26.FontSize = 14.0;
-            StackLayoutRoot18.Children.Add(LabelRoot26);
-            FrameRoot17.Content = StackLayoutRoot18;
-            GridRoot20.Children.Add(FrameRoot17);
+            dateToLayout.Children.Add(dateToCaption);
+            var dateToLabel = new Label();
+            dateToLabel.SetBinding(Label.TextProperty, new Binding("DateToFormatted"));
+            dateToLabel.HorizontalOptions = LayoutOptions.CenterAndExpand;
+            dateToLabel.TextColor = Color.Black;
+            dateToLabel.FontSize = 14.0;
+            dateToLayout.Children.Add(dateToLabel);
+            dateToFrame.Content = dateToLayout;
+            datesGrid.Children.Add(dateToFrame);
 
-            GridRoot.Children.Add(GridRoot20);
-            this.Content = GridRoot;
+            pageGrid.Children.Add(datesGrid);
+            Content = pageGrid;
         }
     }
 }

@@ -185,7 +185,7 @@ namespace FleetApp.Ui.Pages
 									}
 								},
 							}
-						}, VisualElement.BackgroundColorProperty, ".", (IValueConverter)GetResource("AlternatingRowsConverter"), ListView)
+						}, VisualElement.BackgroundColorProperty, ".", (IValueConverter)GetResource("AlternatingRowsConverter"), TripsListView)
 					};
 				}
 

@@ -109,23 +109,23 @@ namespace FleetApp.Ui.Pages
         {
             if (ViewModel.MultiUser) { return; }
 
-            var driverslog = e.SelectedItem as DrivingBookItem;
-            if (driverslog == null) { return; }
+            var selectedItem = e.SelectedItem as DrivingBookItem;
+            if (selectedItem == null) { return; }
 
-            var listview = (ListView) sender;
+            var listView = (ListView) sender;
             // Clearing the selection lets the same trip be tapped again and open its details a
             // second time.
-            listview.SelectedItem = null;
+            listView.SelectedItem = null;
 
-            var page = new DrivingBookDetailedPage(async driversLog =>
+            var page = new DrivingBookDetailedPage(async editedItem =>
             {
-                await ViewModel.UpdateDrivingBookItem(driversLog);
+                await ViewModel.UpdateDrivingBookItem(editedItem);
 
                 // The list item is updated from the edited copy after the update call succeeds, so
                 // its type and note change on screen; an error reaches the details page.
-                driverslog.TripTypeFrom = driversLog.TripTypeFrom;
-                driverslog.TripNote = driversLog.TripNote;
-            }, driverslog, ViewModel.CheckPermission(Rights.DriverslogOtherDisabled) ? new[] {TripType.Other.ToString()} : null);
+                selectedItem.TripTypeFrom = editedItem.TripTypeFrom;
+                selectedItem.TripNote = editedItem.TripNote;
+            }, selectedItem, ViewModel.CheckPermission(Rights.DriverslogOtherDisabled) ? new[] {TripType.Other.ToString()} : null);
             Navigation.PushAsync(page);
         }
 
@@ -187,9 +187,9 @@ namespace FleetApp.Ui.Pages
                 // Single throws if no group or more than one group has the tapped key, so group
                 // keys must be unique and the list must still hold the grouping the sheet was
                 // built from.
-                var item = ListView.ItemsSource.OfType<DrivingBookGroup<string,DrivingBookItem>>().Single(x => x.Key == key);
+                var item = TripsListView.ItemsSource.OfType<DrivingBookGroup<string,DrivingBookItem>>().Single(x => x.Key == key);
                 // Scrolls to the group's first trip, so an empty group would throw here.
-                ListView.ScrollTo(item.First(), item, ScrollToPosition.Center, false);
+                TripsListView.ScrollTo(item.First(), item, ScrollToPosition.Center, false);
             }));
         }
     }

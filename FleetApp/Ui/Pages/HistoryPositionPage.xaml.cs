@@ -42,7 +42,7 @@ namespace FleetApp.Ui.Pages
             else
 				OnItemSelected(this, null);
             
-            ViewModel.InfowWindowSubtitleTranslation = AppResources.MapSatellites;
+            ViewModel.InfoWindowSubtitleTranslation = AppResources.MapSatellites;
 
         }
 

@@ -45,7 +45,7 @@ namespace FleetApp.Ui.Pages
                 ViewModel.StartTimer();
             }
 
-            ViewModel.InfowWindowSubtitleTranslation = AppResources.MapSatellites;
+            ViewModel.InfoWindowSubtitleTranslation = AppResources.MapSatellites;
 
             // If we have a default device, selecting it will call the event handler
             if (!string.IsNullOrEmpty(ViewModel.GetDefaultDevice()))

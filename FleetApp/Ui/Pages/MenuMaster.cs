@@ -18,27 +18,27 @@ namespace FleetApp.Ui.Pages
             defaultBindingMode: BindingMode.TwoWay,
             propertyChanging: (bindable, oldValue, newValue) =>
             {
-                var s = oldValue as bool?;
-                var n = newValue as bool?;
+                var oldVisible = oldValue as bool?;
+                var newVisible = newValue as bool?;
                 // Both values must be present as bools; otherwise the change adds or removes
                 // nothing.
-                if (s == null || !n.HasValue)
+                if (oldVisible == null || !newVisible.HasValue)
                 {
                     return;
                 }
 
                 // Only a false-to-true change adds the button and only true-to-false clears the
                 // toolbar, so setting the same value twice adds no duplicate button.
-                if (!s.Value && n.Value)
+                if (!oldVisible.Value && newVisible.Value)
                 {
-                    var mp = (MenuMaster)bindable;
-                    mp.ToolbarItems.Add(new ToolbarItem
+                    var menuMaster = (MenuMaster)bindable;
+                    menuMaster.ToolbarItems.Add(new ToolbarItem
                     {
                         Text = AppResources.Devices,
-                        Command = new Command(mp.OpenDrawer)
+                        Command = new Command(menuMaster.OpenDrawer)
                     });
                 }
-                else if (s.Value && !n.Value)
+                else if (oldVisible.Value && !newVisible.Value)
                 {
                     ((MenuMaster) bindable).ToolbarItems.Clear();
                 }
@@ -55,16 +55,16 @@ namespace FleetApp.Ui.Pages
         public MenuMaster(ISettingsService settingsService)
         {
             _settingsService = settingsService;
-            var dlp = new DevicesListPage();
+            var devicesListPage = new DevicesListPage();
             // The same drawer list page is passed to the menu and later to each start page, so
             // they all share one device selection.
-            var np = new NavigationPage(new Menu(dlp) {Title = AppResources.Menu});
+            var navigationPage = new NavigationPage(new Menu(devicesListPage) {Title = AppResources.Menu});
             
-            Master = dlp;
+            Master = devicesListPage;
             IsGestureEnabled = false; // disable swipe to open menu and swipe on map
-            Detail = np;
+            Detail = navigationPage;
 
-            dlp.DeviceChanged += DeviceListPageDeviceChanged;
+            devicesListPage.DeviceChanged += DeviceListPageDeviceChanged;
         }
 
         protected override async void OnAppearing()
@@ -98,9 +98,9 @@ namespace FleetApp.Ui.Pages
             CloseDrawer();
         }
 
-        private async void NavigateTo(Page p)
+        private async void NavigateTo(Page page)
         {
-            await ((NavigationPage) Detail).PushAsync(p);
+            await ((NavigationPage) Detail).PushAsync(page);
         }
 
         public void OpenDrawer()

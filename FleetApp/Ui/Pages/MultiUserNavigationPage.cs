@@ -20,7 +20,7 @@ namespace FleetApp.Ui.Pages
         public MultiUserNavigationPage(IAuthenticationService authService)
         {
             _authService = authService;
-            var logOutToolbarItem = new ToolbarItem(AppResources.LogoutText, null, logOutToolbarItem_Clicked);
+            var logOutToolbarItem = new ToolbarItem(AppResources.LogoutText, null, LogOutToolbarItem_Clicked);
             ToolbarItems.Add(logOutToolbarItem);
 
             _pages.Add("MultiUserInfoPage", new MultiUserInfoPage());
@@ -48,21 +48,21 @@ namespace FleetApp.Ui.Pages
                 return;
             }
 
-            var fromPage = _pages["MultiUserInfoPage"] as MultiUserInfoPage;
+            var infoPage = _pages["MultiUserInfoPage"] as MultiUserInfoPage;
 
-            var creationViewModel = fromPage?.ViewModel;
-            if (creationViewModel == null)
+            var infoViewModel = infoPage?.ViewModel;
+            if (infoViewModel == null)
             {
                 return;
             }
 
-            viewModel.DateTimeFrom = creationViewModel.StartDate;
+            viewModel.DateTimeFrom = infoViewModel.StartDate;
             // The range is recomputed on each visit, so returning to the tab reloads trips up to
             // the current moment.
             viewModel.DateTimeTo = DateTime.Now;
             viewModel.SelectedDevice = new DeviceObject
             {
-                ModuleId = creationViewModel.MultiUserDevice.ModuleId ?? 0
+                ModuleId = infoViewModel.MultiUserDevice.ModuleId ?? 0
             };
 
             await viewModel.LoadTrips();
@@ -79,7 +79,7 @@ namespace FleetApp.Ui.Pages
             base.OnDisappearing();
         }
 
-        private async void logOutToolbarItem_Clicked()
+        private async void LogOutToolbarItem_Clicked()
         {
             await _authService.Deauthenticate();
 

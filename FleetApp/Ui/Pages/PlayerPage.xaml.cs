@@ -14,7 +14,7 @@ namespace FleetApp.Ui.Pages
             var videoIframe =
                 "<iframe class=\"video\" src=\"https://www.youtube-nocookie.com/embed/J_kZ4Z_PcYQ?rel=0&amp;showinfo=0\" frameborder=\"0\" allowfullscreen></iframe>";
             // stopvideo must stay defined in this page, since OnDisappearing calls it by name.
-            string exampleHtmlForTheVideo =
+            string videoHtml =
                 "<!DOCTYPE html>" +
                     "<html> " +
                         "<head> " +
@@ -41,7 +41,7 @@ namespace FleetApp.Ui.Pages
 
             VideoPlayer.Source = new HtmlWebViewSource
             {
-                Html = exampleHtmlForTheVideo
+                Html = videoHtml
             };
         }
         /// <summary>
