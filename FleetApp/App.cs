@@ -63,9 +63,8 @@ namespace FleetApp
                     {
                         restored = op.Result;
                     }
-                    catch (System.Exception ex)
+                    catch (System.Exception)
                     {
-                        var errorMessage = ex.Message;
                     }
 
                     // Page changes are marshalled to the main thread because the continuation may

@@ -52,7 +52,7 @@ namespace FleetApp.Core.ViewModels
             // warn user bout amount of pins if over 500
             var confirmed = history.Positions.Count < 500 || await tooManyPinsConfirm();
             if (confirmed)
-                  SetItems(history);
+                SetItems(history);
         }
 
         public string DateFromFormatted

@@ -110,9 +110,7 @@ namespace FleetApp.Core.ViewModels
             {
                 // The tick reads the current value and stores one less, so a value of 5 shows 04,
                 // then 03, and reloads on the tick after 00 reaches -1.
-                var timeUntilFresh = TimeUntilRefresh;
-
-                TimeUntilRefresh = timeUntilFresh - 1;
+                TimeUntilRefresh--;
 
                 if (TimeUntilRefresh >= 0)
                     return;

@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 namespace FleetApp.Sdk.Dto.Objects
 {
-        public partial class DrivingBookObject
+    public partial class DrivingBookObject
     {
         /// <summary>
         /// VehicleModel is read from the JSON key City.

@@ -8,7 +8,6 @@ namespace FleetApp.Sdk.Dto.Objects
     /// </summary>
     public partial class PositionObject : BasePositionObject
     {
-        private int? satellites;
         public string Alias { get; set; }
         public ColorLookup Color { get; set; }
         public int Direction { get; set; }
@@ -22,10 +21,6 @@ namespace FleetApp.Sdk.Dto.Objects
         /// </summary>
         [JsonProperty("hist_flg")]
         public Flag HistoryFlag { get; set; }
-        public int? Satellites
-        {
-            get { return satellites; }
-            set { satellites = value; }
-        }
+        public int? Satellites { get; set; }
     }
 }

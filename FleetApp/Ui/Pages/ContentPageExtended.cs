@@ -67,8 +67,7 @@ namespace FleetApp.Ui.Pages
             // kept, e.g. picking 5 March with 14:30 passed in gives 5 March 14:30.
             if (string.IsNullOrEmpty(timeTitle))
             {
-                var newDate = dateResult.SelectedDate.Add(dateTime.TimeOfDay);
-                setDate(newDate);
+                setDate(dateResult.SelectedDate.Add(dateTime.TimeOfDay));
             }
             else
             {
@@ -78,13 +77,11 @@ namespace FleetApp.Ui.Pages
                 // original time of day.
                 if (result.Ok == false)
                 {
-                    var newDate = dateResult.SelectedDate.Add(dateTime.TimeOfDay);
-                    setDate(newDate);
+                    setDate(dateResult.SelectedDate.Add(dateTime.TimeOfDay));
                 }
                 else
                 {
-                    var newDate = dateResult.SelectedDate.Add(result.SelectedTime);
-                    setDate(newDate);
+                    setDate(dateResult.SelectedDate.Add(result.SelectedTime));
                 }
             }
 

@@ -57,7 +57,7 @@ namespace FleetApp.Ui.Pages
                 DialogHelper.CreateConfigFromEnum<TripType>(option =>
                 {
                     if (driverslogItem != null)
-                        driverslogItem.TripTypeFrom = (TripType)Enum.Parse(typeof(TripType), option.ToString());
+                        driverslogItem.TripTypeFrom = option;
                 }, _optionsToExclude, true));
         }
 

@@ -147,13 +147,10 @@ namespace FleetApp.Ui.Pages
                     {
                         if (driversLog.RecId != driverslogItem.RecId) continue;
 
-                        // The option is turned back into a TripType by its name, so the sheet's
-                        // options must carry enum member names.
-                        var tripType = (TripType)Enum.Parse(typeof(TripType), option.ToString());
                         // Picking the trip's current type returns without a server update.
-                        if (Equals(driversLog.TripTypeFrom, tripType)) continue;
+                        if (Equals(driversLog.TripTypeFrom, option)) continue;
 
-                        driversLog.TripTypeFrom = tripType;
+                        driversLog.TripTypeFrom = option;
                         using (DialogService.Loading(AppResources.LoadingUpdateTrip))
                         {
                             await TryTask(async () => { await ViewModel.UpdateDrivingBookItem(driversLog); });
