@@ -5,14 +5,13 @@ using FleetApp.Languages;
 using FleetApp.Sdk.Dto.Objects;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Device = FleetApp.Sdk.Dto.Objects.DeviceObject;
 
 namespace FleetApp.Ui.Pages
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DevicesListPage : ContentPageExtended<DevicesViewModel>
     {
-        public event EventHandler<Device> DeviceChanged;
+        public event EventHandler<DeviceObject> DeviceChanged;
 
 
         public DevicesListPage()

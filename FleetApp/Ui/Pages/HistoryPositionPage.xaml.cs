@@ -50,11 +50,11 @@ namespace FleetApp.Ui.Pages
         {
             // The opening region is fixed to the country code "dk"; if the lookup gives nothing,
             // the map keeps its own default region and none of the bindings below are set.
-            var countryPositions = CountryHelper.GetCountry("dk");
-            if (countryPositions == null) return;
+            var countryPosition = CountryHelper.GetCountry("dk");
+            if (countryPosition == null) return;
 
-            var zoomRadius = MapHelper.GetRadius(countryPositions.NorthEastLat, countryPositions.NorthEastLng, countryPositions.SouthWestLat, countryPositions.SouthWestLng, 'K');
-            ViewModel.MapCenter = new Position(countryPositions.CenterLat, countryPositions.CenterLng);
+            var zoomRadius = MapHelper.GetRadius(countryPosition.NorthEastLat, countryPosition.NorthEastLng, countryPosition.SouthWestLat, countryPosition.SouthWestLng, 'K');
+            ViewModel.MapCenter = new Position(countryPosition.CenterLat, countryPosition.CenterLng);
             ViewModel.MapRegion = MapSpan.FromCenterAndRadius(ViewModel.MapCenter, Distance.FromKilometers(zoomRadius));
 
             // Read once here; later changes to CenterMap are not applied to the map.
