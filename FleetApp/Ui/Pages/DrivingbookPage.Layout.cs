@@ -2,7 +2,6 @@ using FleetApp.Core.ViewModels;
 using FleetApp.Extensions;
 using FleetApp.Ui.Converters;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace FleetApp.Ui.Pages
 {
